@@ -1,0 +1,9 @@
+namespace VirtualMachine.DBControlClass
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    class AccessControlClass
+    {
+    }
+}

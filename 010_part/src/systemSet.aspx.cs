@@ -1,0 +1,75 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+
+public partial class systemSet : System.Web.UI.Page
+{
+    private WebReference.VirtualMachineService vmService = new WebReference.VirtualMachineService();
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (Session["username"]==null || Session["username"].ToString()=="")
+        {
+            Response.Write("<script language='javascript'>alert('登录超时!请重新登录...');top.window.location.href='login.htm';</script>");
+            Response.End();
+        }
+        if (!IsPostBack)
+        {
+            bindForm();
+        }
+    }
+    public void bindForm()
+    {
+        string gn = vmService.GetGroupName();
+        c_userRow.Value = gn;
+
+        string ldd = vmService.GetLogDeleteDay();
+        c_logdays.Value = ldd;
+
+    }
+    protected void Button2_ServerClick(object sender, EventArgs e)
+    {
+        string gn = vmService.GetGroupName();
+        c_userRow.Value = gn;
+    }
+    protected void Button6_Click(object sender, EventArgs e)
+    {
+        string days = c_logdays.Value;
+        if (days != "")
+        {
+            if (vmService.SetLogDeleteDay(days))
+            {
+                Response.Redirect("showOk.aspx?message=" + Server.UrlEncode("修改日志保留天数成功!") + "&goback=1");
+            }
+            else
+            {
+                Response.Redirect("showError.aspx?message=" + Server.UrlEncode("修改日志保留天数失败!") + "&goback=1");
+            }
+        }
+
+    }
+    protected void Button5_Click(object sender, EventArgs e)
+    {
+        string ldd = vmService.GetLogDeleteDay();
+        c_logdays.Value = ldd;
+    }
+    protected void Button4_ServerClick(object sender, EventArgs e)
+    {
+        string userRow = c_userRow.Value;
+        if (userRow != "")
+        {
+            if (vmService.SetGroupName(userRow))
+            {
+                Response.Redirect("showOk.aspx?message="+Server.UrlEncode("修改用户组成功!")+"&goback=1");
+            }
+            else
+            {
+                Response.Redirect("showError.aspx?message="+Server.UrlEncode("修改用户组失败!")+"&goback=1");
+            }
+        }
+    }
+}
