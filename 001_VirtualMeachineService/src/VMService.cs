@@ -61,6 +61,14 @@ namespace VirtualMeachineService
 
 		#endregion
         /// <summary>
+        /// 进程的主入口点
+        /// </summary>
+        static void Main()
+        {
+            ServiceBase.Run(new VMService());
+        }
+
+        /// <summary>
         /// 构造函数 
         /// </summary>
 		public VMService()

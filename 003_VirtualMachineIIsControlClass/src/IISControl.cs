@@ -1,7 +1,5 @@
 using System;
 using VirtualMachine.IIsControlClass;
-using VirtualMachine.DesktopFolder;
-using VirtualMachine.WebSiteController;
 namespace VirtualMachine.IIsControlClass
 {
     /// <summary>

@@ -77,7 +77,7 @@ public partial class admin_createMSSQL : System.Web.UI.Page
         string filepath = "";
         // When creation fails, the out value is added to the error message, so it is URL-encoded
         // in the redirect.
-        if (vmService.CreateDateBase(Session["uid"].ToString(), dbname, password, "MSSQL", dbsize, createdate, stopdate, "", remark, out filepath))
+        if (vmService.CreateDateBase(Session["uid"].ToString(), dbname, password, "MSSQL", dbsize, createdate, stopdate, "", remark, ref filepath))
         {
             Response.Redirect("showOk.aspx?message=创建数据库成功!&goback=databaseManage.aspx");
         }

@@ -88,7 +88,7 @@ public partial class client_database : System.Web.UI.Page
         string dbpasswordtemp = c_password1.Value;
         if(dbpasswordtemp!=""){
             string vmstate="";
-            if (vmService.ChangeDBInfo(dbid, dbname, dbpasswordtemp, stopdate, dbsize, DBFilePath, remark,dbstate, "0", out vmstate))
+            if (vmService.ChangeDBInfo(dbid, dbname, dbpasswordtemp, stopdate, dbsize, DBFilePath, remark,dbstate, "0", ref vmstate))
             {
                 Response.Redirect("database.aspx");
             }
@@ -101,7 +101,7 @@ public partial class client_database : System.Web.UI.Page
     protected void Button2_ServerClick(object sender, EventArgs e)
     {
         string vmstate = "";
-        if (vmService.ChangeDBInfo(dbid, dbname, dbpassword, stopdate, dbsize, DBFilePath, remark, "1", "0", out vmstate))
+        if (vmService.ChangeDBInfo(dbid, dbname, dbpassword, stopdate, dbsize, DBFilePath, remark, "1", "0", ref vmstate))
         {
             Response.Redirect("database.aspx");
         }
@@ -113,7 +113,7 @@ public partial class client_database : System.Web.UI.Page
     protected void Button1_ServerClick(object sender, EventArgs e)
     {
         string vmstate = "";
-        if (vmService.ChangeDBInfo(dbid, dbname, dbpassword, stopdate, dbsize, DBFilePath, remark, "0", "0", out vmstate))
+        if (vmService.ChangeDBInfo(dbid, dbname, dbpassword, stopdate, dbsize, DBFilePath, remark, "0", "0", ref vmstate))
         {
             Response.Redirect("database.aspx");
         }
@@ -129,7 +129,7 @@ public partial class client_database : System.Web.UI.Page
         string dbpasswordtemp = c_password2.Value;
         if (dbpasswordtemp != "")
         {
-            if (vmService.ChangeDBInfo(dbid, dbname, dbpasswordtemp, stopdate, dbsize, DBFilePath, remark, dbstate, "0", out vmstate))
+            if (vmService.ChangeDBInfo(dbid, dbname, dbpasswordtemp, stopdate, dbsize, DBFilePath, remark, dbstate, "0", ref vmstate))
             {
                 Response.Redirect("database.aspx");
             }

@@ -102,7 +102,7 @@ public partial class client_vcBase : System.Web.UI.Page
     {
         string vmState = "";
         sdomain = System.Text.RegularExpressions.Regex.Replace(sdomain, System.Text.RegularExpressions.Regex.Escape(vmService.GetIP()+",80,"+ domain), "");
-        if (vmService.ChangeIISSiteInfo(sid, sname, spassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark,"0", out vmState))
+        if (vmService.ChangeIISSiteInfo(sid, sname, spassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark,"0", ref vmState))
         {
             Response.Write("<script language='javascript'>location.href='vcBase.aspx';</script>");
             return;
@@ -145,7 +145,7 @@ public partial class client_vcBase : System.Web.UI.Page
         if (sPassword != "")
         {
             string vmState = "";
-            if (vmService.ChangeIISSiteInfo(sid, sname, sPassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark, "0", out vmState))
+            if (vmService.ChangeIISSiteInfo(sid, sname, sPassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark, "0", ref vmState))
             {
                 Response.Write("<script language='javascript'>location.href='vcBase.aspx';</script>");
                 return;
@@ -169,7 +169,7 @@ public partial class client_vcBase : System.Web.UI.Page
             sdomain = domainStr.ToString();
 
             string vmState = "";
-            if (vmService.ChangeIISSiteInfo(sid, sname, spassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark, "0", out vmState))
+            if (vmService.ChangeIISSiteInfo(sid, sname, spassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark, "0", ref vmState))
             {
                 Response.Write("<script language='javascript'>location.href='vcBase.aspx';</script>");
                 return;
@@ -185,7 +185,7 @@ public partial class client_vcBase : System.Web.UI.Page
         {
             sindex = c_sindex_s;
             string vmState = "";
-            if (vmService.ChangeIISSiteInfo(sid, sname, spassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark, "0", out vmState))
+            if (vmService.ChangeIISSiteInfo(sid, sname, spassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark, "0", ref vmState))
             {
                 Response.Write("<script language='javascript'>location.href='vcBase.aspx';</script>");
                 return;
