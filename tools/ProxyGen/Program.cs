@@ -40,8 +40,8 @@ class ProxyGen
 				{
 					CodeConstructor ctor = (CodeConstructor)member;
 					ctor.Statements.Clear();
-					ctor.Statements.Add(new CodeSnippetStatement("            this.Url = System.Configuration.ConfigurationManager.AppSettings[\""
-						+ args[2] + "." + decl.Name + "\"];"));
+					ctor.Statements.Add(new CodeSnippetStatement("            string url = System.Configuration.ConfigurationManager.AppSettings[\""
+						+ args[2] + "." + decl.Name + "\"];\n            if (url != null)\n                this.Url = url;"));
 				}
 
 		using (StreamWriter writer = new StreamWriter(args[3]))
