@@ -20,6 +20,13 @@ namespace VirtualMachine.Tests
 			return service;
 		}
 
+		/// <summary>The install folder that ./start laid out.</summary>
+		internal static string Run(string path)
+		{
+			string run = Environment.GetEnvironmentVariable("VM_RUN") ?? System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../run");
+			return System.IO.Path.GetFullPath(System.IO.Path.Combine(run, path));
+		}
+
 		internal static bool HasRow(DataSet ds, string column, string value)
 		{
 			return ds.Tables[0].Rows.Cast<DataRow>().Any(r => r[column].ToString() == value);

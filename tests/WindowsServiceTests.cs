@@ -1,0 +1,73 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Threading;
+using Mono.Data.Sqlite;
+using WebReference;
+using Xunit;
+
+namespace VirtualMachine.Tests
+{
+	/// <summary>
+	/// Jobs that the web service hands to RemotingService in the running Windows service.
+	/// </summary>
+	public class WindowsServiceTests
+	{
+		[Fact]
+		public void BackupsAreWrittenByTheRemotingService()
+		{
+			VirtualMachineService service = ServiceTests.Service();
+			string db = Path.Combine(Path.GetTempPath(), "dbbackup" + ServiceTests.Unique + ".xml");
+			string sites = Path.Combine(Path.GetTempPath(), "sitebackup" + ServiceTests.Unique + ".xml");
+
+			Assert.True(service.DBBackup(db, "1"));
+			Assert.True(service.BackUp(sites, "false", "1"));
+
+			DataSet read = new DataSet();
+			read.ReadXml(db);
+			read = new DataSet();
+			read.ReadXml(sites);
+			Assert.False(service.DBBackup("/no/such/folder/db.xml", "1"));
+		}
+
+		/// <summary>
+		/// At the plan time the service deletes logs older than LogData days and uploads log\bug.txt
+		/// to the bug-report FTP server.
+		/// </summary>
+		[Fact]
+		public void PlanTaskRunsAtItsTime()
+		{
+			VirtualMachineService service = ServiceTests.Service();
+			string uploaded = ServiceTests.Run("ftp-bug/bug.txt");
+			File.Delete(uploaded);
+			File.AppendAllText(ServiceTests.Run("log/bug.txt"), "plan task test " + ServiceTests.Unique + Environment.NewLine);
+			using (SqliteConnection connection = new SqliteConnection("Data Source=" + ServiceTests.Run("VM.WebService/dbfile/VirtualMeachine.mdb")))
+			{
+				connection.Open();
+				SqliteCommand insert = connection.CreateCommand();
+				insert.CommandText = "insert into LogTabe (LKind, MID, LTime, LEvent) values ('系统日志', 1, '2000-01-01 00:00:00', ?)";
+				insert.Parameters.Add(new SqliteParameter { Value = "old " + ServiceTests.Unique });
+				insert.ExecuteNonQuery();
+			}
+			Func<bool> oldLogKept = () => ServiceTests.HasRow(service.GetLog(), "LEvent", "old " + ServiceTests.Unique);
+			Assert.True(oldLogKept());
+
+			string time = service.GetPlanTime(), state = service.GetPlanTimeState();
+			try
+			{
+				Assert.True(service.SetPlanTime(DateTime.Now.AddMinutes(1).ToString("HH:mm")));
+				Assert.True(service.SetPlanTimeState("Run"));
+				DateTime end = DateTime.Now.AddMinutes(2.5);
+				while (DateTime.Now < end && (oldLogKept() || !File.Exists(uploaded)))
+					Thread.Sleep(2000);
+				Assert.False(oldLogKept());
+				Assert.Contains("plan task test " + ServiceTests.Unique, File.ReadAllText(uploaded));
+			}
+			finally
+			{
+				service.SetPlanTime(time);
+				service.SetPlanTimeState(state);
+			}
+		}
+	}
+}
