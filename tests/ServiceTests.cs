@@ -4,6 +4,9 @@ using System.Linq;
 using WebReference;
 using Xunit;
 
+// The tests share one running install (one SystemConfig.xml, one database): run them one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VirtualMachine.Tests
 {
 	/// <summary>
