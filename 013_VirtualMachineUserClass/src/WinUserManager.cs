@@ -369,9 +369,7 @@ namespace VirtualMachine.UserClass
                 for (int i = 0; i < entriesread; i++)
                 {
                     userInfo[i] = (USER_INFO_0)Marshal.PtrToStructure(iter, typeof(USER_INFO_0));
-                    // The pointer is cast to int, which only works when the process is 32-bit. In
-                    // a 64-bit process it can overflow or truncate the address.
-                    iter = (IntPtr)((int)iter + Marshal.SizeOf(typeof(USER_INFO_0)));
+                    iter = IntPtr.Add(iter, Marshal.SizeOf(typeof(USER_INFO_0)));
 
                     if (userInfo[i].Username == userName)
                     {
@@ -478,7 +476,7 @@ namespace VirtualMachine.UserClass
                 for (int i = 0; i < entriesread; i++)
                 {
                     userInfo[i] = (USER_INFO_0)Marshal.PtrToStructure(iter, typeof(USER_INFO_0));
-                    iter = (IntPtr)((int)iter + Marshal.SizeOf(typeof(USER_INFO_0)));
+                    iter = IntPtr.Add(iter, Marshal.SizeOf(typeof(USER_INFO_0)));
 
                     User user = new User();
                     user.UserName = userInfo[i].Username;
@@ -515,7 +513,7 @@ namespace VirtualMachine.UserClass
                 for (int i = 0; i < entriesread; i++)
                 {
                     userInfo[i] = (LOCALGROUP_USERS_INFO_0)Marshal.PtrToStructure(iter, typeof(LOCALGROUP_USERS_INFO_0));
-                    iter = (IntPtr)((int)iter + Marshal.SizeOf(typeof(LOCALGROUP_USERS_INFO_0)));
+                    iter = IntPtr.Add(iter, Marshal.SizeOf(typeof(LOCALGROUP_USERS_INFO_0)));
 
                     list.Add(userInfo[i].groupname); 
                 }
