@@ -30,6 +30,20 @@ namespace VirtualMachine.Tests
 			return System.IO.Path.GetFullPath(System.IO.Path.Combine(run, path));
 		}
 
+		/// <summary>Runs SQL on the web service's database file, as the data a site job starts from.</summary>
+		internal static object Sql(string sql, params object[] values)
+		{
+			using (Mono.Data.Sqlite.SqliteConnection connection = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + Run("VM.WebService/dbfile/VirtualMeachine.mdb")))
+			{
+				connection.Open();
+				Mono.Data.Sqlite.SqliteCommand command = connection.CreateCommand();
+				command.CommandText = sql;
+				foreach (object value in values)
+					command.Parameters.Add(new Mono.Data.Sqlite.SqliteParameter { Value = value });
+				return command.ExecuteScalar();
+			}
+		}
+
 		internal static bool HasRow(DataSet ds, string column, string value)
 		{
 			return ds.Tables[0].Rows.Cast<DataRow>().Any(r => r[column].ToString() == value);

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.IO;
 using System.Threading;
-using Mono.Data.Sqlite;
 using WebReference;
 using Xunit;
 
@@ -41,14 +40,7 @@ namespace VirtualMachine.Tests
 			string uploaded = ServiceTests.Run("ftp-bug/bug.txt");
 			File.Delete(uploaded);
 			File.AppendAllText(ServiceTests.Run("log/bug.txt"), "plan task test " + ServiceTests.Unique + Environment.NewLine);
-			using (SqliteConnection connection = new SqliteConnection("Data Source=" + ServiceTests.Run("VM.WebService/dbfile/VirtualMeachine.mdb")))
-			{
-				connection.Open();
-				SqliteCommand insert = connection.CreateCommand();
-				insert.CommandText = "insert into LogTabe (LKind, MID, LTime, LEvent) values ('系统日志', 1, '2000-01-01 00:00:00', ?)";
-				insert.Parameters.Add(new SqliteParameter { Value = "old " + ServiceTests.Unique });
-				insert.ExecuteNonQuery();
-			}
+			ServiceTests.Sql("insert into LogTabe (LKind, MID, LTime, LEvent) values ('系统日志', 1, '2000-01-01 00:00:00', ?)", "old " + ServiceTests.Unique);
 			Func<bool> oldLogKept = () => ServiceTests.HasRow(service.GetLog(), "LEvent", "old " + ServiceTests.Unique);
 			Assert.True(oldLogKept());
 
