@@ -186,8 +186,10 @@ namespace VirtualMachine.Tests
 			Assert.False(ServiceTests.HasRow(service.GetAllAppPool(), "PName", "poolB" + ServiceTests.Unique));
 			service.SetAppPool(pools);
 
+			ServiceTests.Sql("insert into AppPoolTable (PName, PCount, Remark) values (?, 0, '')", "poolC" + ServiceTests.Unique);
 			Assert.True(service.DeleteAllAppPool("1"));
 			Assert.Empty(service.GetAllAppPool().Tables[0].Rows);
+			Assert.False(service.DeleteAllAppPool("1"));
 		}
 
 		[Fact]
