@@ -16,7 +16,7 @@ namespace VirtualMachine.CryptionClass
     }
 
     /// <summary>
-    /// 对称加密: TripleDES, 固定密钥, Base64 输出. 同一明文总得到同一密文 (登录按密文比较). 空串保持为空串.
+    /// 对称加密: TripleDES, 固定密钥, Base64 输出. 同一明文总得到同一密文 (登录按密文比较). 空串 (或只有空白) 读作空串.
     /// </summary>
     public class SymmetricCryption : ICryption
     {
@@ -37,7 +37,7 @@ namespace VirtualMachine.CryptionClass
 
         public string Decrypt(string text)
         {
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrWhiteSpace(text))
                 return "";
             byte[] data = Convert.FromBase64String(text);
             using (TripleDES des = TripleDES.Create())
