@@ -52,7 +52,7 @@ namespace VirtualMachine.Tests
 		}
 
 		/// <summary>A site as the data store holds it, made on the server by IISSiteMend.</summary>
-		static string MendedSite(VirtualMachineService service, out string sid)
+		internal static string MendedSite(VirtualMachineService service, out string sid)
 		{
 			string name = "s" + ServiceTests.Unique + (++count);
 			string dir = ServiceTests.Run("wwwroot/" + name);
