@@ -1,0 +1,18 @@
+<%@ Page Language="C#" CodeFile="admin_UpdateDataBase.aspx.cs" Inherits="updateDataBase" %>
+<!DOCTYPE html>
+<html>
+<head><meta charset="utf-8"><title>修改数据库</title></head>
+<body>
+<form id="form1" runat="server">
+<table>
+<tr><td>数据库名</td><td><input type="text" id="c_dbname" runat="server" readonly="readonly" /></td></tr>
+<tr><td>密码</td><td><input type="text" id="c_Password1" runat="server" /></td></tr>
+<tr><td>大小(M)</td><td><input type="text" id="c_size" runat="server" /></td></tr>
+<tr><td>到期时间</td><td><input type="text" id="c_stopdate" runat="server" /> <input type="checkbox" id="c_nodate" runat="server" />永不过期<asp:HiddenField ID="HiddenField1" runat="server" /></td></tr>
+<tr><td>状态</td><td><select id="c_state" runat="server"><option value="1">运行</option><option value="0">停止</option></select></td></tr>
+<tr><td>备注</td><td><textarea id="c_remark" runat="server"></textarea></td></tr>
+<tr><td></td><td><input type="submit" id="Button1" runat="server" value="修改" onserverclick="Button1_ServerClick" /></td></tr>
+</table>
+</form>
+</body>
+</html>

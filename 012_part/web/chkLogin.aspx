@@ -1,0 +1,1 @@
+<%@ Page Language="C#" CodeFile="chkLogin.aspx.cs" Inherits="client_chkLogin" %>
