@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -41,25 +40,6 @@ namespace VirtualMachine.Tests
 			return WebUtility.HtmlDecode(Regex.Match(tag.Value, " value=\"([^\"]*)\"").Groups[1].Value);
 		}
 
-		static DataRow Db(VirtualMachineService service, string name)
-		{
-			return service.GetDataBase().Tables[0].Rows.Cast<DataRow>().FirstOrDefault(r => r["DBName"].ToString() == name);
-		}
-
-		/// <summary>MariaDB's grants for a database user, or null when it has none.</summary>
-		static string Grants(string name)
-		{
-			ProcessStartInfo start = new ProcessStartInfo("mariadb", "--no-defaults -h 127.0.0.1 -N -u root -p" + RootPassword + " -e \"show grants for '" + name + "'@'%'\"");
-			start.UseShellExecute = false;
-			start.RedirectStandardOutput = start.RedirectStandardError = true;
-			using (Process process = Process.Start(start))
-			{
-				string output = process.StandardOutput.ReadToEnd();
-				process.WaitForExit();
-				return process.ExitCode == 0 ? output : null;
-			}
-		}
-
 		/// <summary>Clicks a button of databaseManage.aspx in the row of the named database.</summary>
 		static void RowButton(Browser browser, string name, string text)
 		{
@@ -82,12 +62,12 @@ namespace VirtualMachine.Tests
 			browser.Get("createMySQL.aspx");
 			Post(browser, "c_dbname", name, "c_size", "10", "c_Password1", "pw1", "c_nodate", "on", "c_remark", "r1", "Button1", "创建");
 			Assert.Contains("showOk.aspx", browser.Url);
-			DataRow row = Db(service, name);
+			DataRow row = DatabaseTests.Row(service, name);
 			Assert.Equal("MYSQL", row["DBType"].ToString());
 			Assert.Equal(row["CreateDate"], row["StopDate"]);
 			Assert.Equal("r1", row["Remark"].ToString());
 			Assert.True(Directory.Exists(ServiceTests.Run("mysql/data/" + name)));
-			Assert.NotNull(Grants(name));
+			Assert.NotNull(DatabaseTests.Grants(name));
 
 			browser.Get("createMySQL.aspx");
 			Post(browser, "c_dbname", name, "c_size", "10", "c_Password1", "pw1", "c_nodate", "on", "Button1", "创建");
@@ -106,7 +86,7 @@ namespace VirtualMachine.Tests
 			browser.Get("createMSSQL.aspx");
 			Post(browser, "c_dbname", name, "c_size", "10", "c_Password1", "pw1", "c_stopdate", DateTime.Now.AddYears(1).ToShortDateString(), "Button1", "创建");
 			Assert.Contains("showOk.aspx", browser.Url);
-			DataRow row = Db(service, name);
+			DataRow row = DatabaseTests.Row(service, name);
 			Assert.Equal("MSSQL", row["DBType"].ToString());
 			Assert.Equal(DateTime.Now.AddYears(1).Date, (DateTime)row["StopDate"]);
 			Assert.True(Directory.Exists(ServiceTests.Run("mssqldata/" + name)));
@@ -120,25 +100,25 @@ namespace VirtualMachine.Tests
 			VirtualMachineService service = ServiceTests.Service();
 			string name = "pl" + ServiceTests.Unique, error = "";
 			Assert.True(service.CreateDateBase("1", name, "pw1", "MYSQL", "10", DateTime.Now.ToShortDateString(), DateTime.Now.AddYears(1).ToShortDateString(), "", "", ref error), error);
-			string id = Db(service, name)["DBID"].ToString();
+			string id = DatabaseTests.Row(service, name)["DBID"].ToString();
 			Browser browser = Browser.Admin();
 			browser.Get("databaseManage.aspx");
 			Assert.Matches("<td>" + name + "</td><td>MYSQL</td>.*?停止</td>", browser.Html);
 
 			RowButton(browser, name, "启动");
-			Assert.Equal("1", Db(service, name)["DBState"].ToString());
-			Assert.Contains("SELECT", Grants(name));
+			Assert.Equal("1", DatabaseTests.Row(service, name)["DBState"].ToString());
+			Assert.Contains("SELECT", DatabaseTests.Grants(name));
 			Assert.Matches("<td>" + name + "</td>.*?运行</td>", browser.Html);
 			RowButton(browser, name, "停止");
-			Assert.Equal("0", Db(service, name)["DBState"].ToString());
-			Assert.DoesNotContain("SELECT", Grants(name));
+			Assert.Equal("0", DatabaseTests.Row(service, name)["DBState"].ToString());
+			Assert.DoesNotContain("SELECT", DatabaseTests.Grants(name));
 
 			RowButton(browser, name, "设置");
 			Assert.EndsWith("updateDataBase.aspx?dbid=" + id, browser.Url);
 			browser.Get("databaseManage.aspx");
 			RowButton(browser, name, "删除");
-			Assert.Null(Db(service, name));
-			Assert.Null(Grants(name));
+			Assert.Null(DatabaseTests.Row(service, name));
+			Assert.Null(DatabaseTests.Grants(name));
 			Assert.False(Directory.Exists(ServiceTests.Run("mysql/data/" + name)));
 			Assert.DoesNotContain("<td>" + name + "</td>", browser.Html);
 		}
@@ -149,7 +129,7 @@ namespace VirtualMachine.Tests
 			VirtualMachineService service = ServiceTests.Service();
 			string name = "pu" + ServiceTests.Unique, error = "", today = DateTime.Now.ToShortDateString();
 			Assert.True(service.CreateDateBase("1", name, "pw1", "MYSQL", "10", today, today, "", "", ref error), error);
-			string id = Db(service, name)["DBID"].ToString();
+			string id = DatabaseTests.Row(service, name)["DBID"].ToString();
 			try
 			{
 				Browser browser = Browser.Admin();
@@ -162,12 +142,12 @@ namespace VirtualMachine.Tests
 				browser.Get("updateDataBase.aspx?dbid=" + id);
 				Post(browser, "c_size", "20", "c_stopdate", DateTime.Now.AddYears(2).ToShortDateString(), "c_state", "1", "c_remark", "r2", "Button1", "修改");
 				Assert.Contains("showOk.aspx", browser.Url);
-				DataRow row = Db(service, name);
+				DataRow row = DatabaseTests.Row(service, name);
 				Assert.Equal("20", row["DBSize"].ToString());
 				Assert.Equal("1", row["DBState"].ToString());
 				Assert.Equal("r2", row["Remark"].ToString());
 				Assert.Equal(DateTime.Now.AddYears(2).Date, (DateTime)row["StopDate"]);
-				Assert.Contains("SELECT", Grants(name));
+				Assert.Contains("SELECT", DatabaseTests.Grants(name));
 			}
 			finally
 			{

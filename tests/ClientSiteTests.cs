@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -129,15 +128,6 @@ namespace VirtualMachine.Tests
 			Assert.True(service.DeleteDBUSer(Db(name, "DBID"), name, "MSSQL", "1"));
 		}
 
-		static string Grants(string name)
-		{
-			ProcessStartInfo start = new ProcessStartInfo("mariadb", "--no-defaults -h 127.0.0.1 -N -u root -p" + ServiceTests.Service().GetRootPassword() + " -e \"show grants for '" + name + "'@'%'\"");
-			start.UseShellExecute = false;
-			start.RedirectStandardOutput = true;
-			using (Process process = Process.Start(start))
-				return process.StandardOutput.ReadToEnd();
-		}
-
 		[Fact]
 		public void MySqlDatabaseUserStartsAndStopsAndKeepsPasswordOnMariaDb()
 		{
@@ -147,13 +137,13 @@ namespace VirtualMachine.Tests
 
 			Click(browser, "Button2");
 			Assert.Equal("1", Db(name, "DBState"));
-			Assert.Contains("GRANT SELECT, INSERT, UPDATE, DELETE ON `" + name + "`.*", Grants(name));
+			Assert.Contains("GRANT SELECT, INSERT, UPDATE, DELETE ON `" + name + "`.*", DatabaseTests.Grants(name));
 			// MariaDB's mysql.user is a view: the password change fails and the old one stays.
 			Click(browser, "Button4", "c_password2", "pw2");
 			Assert.Equal("pw1", Db(name, "DBPassword"));
 			Click(browser, "Button1");
 			Assert.Equal("0", Db(name, "DBState"));
-			Assert.DoesNotContain("SELECT", Grants(name));
+			Assert.DoesNotContain("SELECT", DatabaseTests.Grants(name));
 			Assert.True(service.DeleteDBUSer(Db(name, "DBID"), name, "MYSQL", "1"));
 		}
 	}

@@ -30,12 +30,12 @@ namespace VirtualMachine.Tests
 			}
 		}
 
-		static string Grants(string name)
+		internal static string Grants(string name)
 		{
 			return Maria("root", RootPassword, "show grants for '" + name + "'@'%'");
 		}
 
-		static DataRow Row(VirtualMachineService service, string name)
+		internal static DataRow Row(VirtualMachineService service, string name)
 		{
 			return service.GetDataBase().Tables[0].Rows.Cast<DataRow>().FirstOrDefault(r => r["DBName"].ToString() == name);
 		}
