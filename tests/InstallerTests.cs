@@ -39,7 +39,9 @@ namespace VirtualMachine.Tests
 		[Fact]
 		public void InstallRunsItsSteps()
 		{
-			File.WriteAllText(ServiceTests.Run("metabase.xml"), Metabase().Replace("<string>1,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727", "<string>0,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727"));
+			// a metabase made before (on a fresh install there is none yet) gets ASP.NET v2.0 turned off again
+			if (File.Exists(ServiceTests.Run("metabase.xml")))
+				File.WriteAllText(ServiceTests.Run("metabase.xml"), Metabase().Replace("<string>1,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727", "<string>0,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727"));
 			string link = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), "虚拟主机管理系统 Web.lnk");
 			Directory.CreateDirectory(Path.GetDirectoryName(link));
 			File.WriteAllText(link, "");
