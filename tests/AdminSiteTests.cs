@@ -75,12 +75,10 @@ namespace VirtualMachine.Tests
 			Browser browser = new Browser("admin");
 			Assert.Contains("<form method=\"post\" action=\"chkLogin.aspx\">", browser.Get("login.htm"));
 			// login.htm's form posts to chkLogin.aspx: an empty field is refused; with both fields
-			// the licence check (Authentication) comes first, and the licence stand-in's error
-			// reaches the page as a SoapException (HTTP 500), so no session is made
+			// the licence check (Authentication) comes first; the licence stand-in refuses, so the
+			// page shows its refusal and no session is made
 			Assert.Contains("alert('用户名或密码为空!');location.href='login.htm'", browser.Get("chkLogin.aspx"));
-			string login = Post(browser, "username", "admin", "password", "wrong");
-			Assert.Contains("System.Web.Services.Protocols.SoapException", login);
-			Assert.Contains("RemotingService.Authentication", login);
+			Assert.Contains("alert('服务器端验证不通过!')", Post(browser, "username", "admin", "password", "admin"));
 			Assert.Contains("top.window.location.href='login.htm'", browser.Get("body.aspx"));
 
 			browser = Browser.Admin();

@@ -31,7 +31,7 @@ namespace VirtualMachine.Tests
 
 		/// <summary>
 		/// At the plan time the service deletes logs older than LogData days and uploads log\bug.txt
-		/// to the bug-report FTP server.
+		/// to the bug-report FTP server; it also downloads the update XML into update\.
 		/// </summary>
 		[Fact]
 		public void PlanTaskRunsAtItsTime()
@@ -39,6 +39,8 @@ namespace VirtualMachine.Tests
 			VirtualMachineService service = ServiceTests.Service();
 			string uploaded = ServiceTests.Run("ftp-bug/bug.txt");
 			File.Delete(uploaded);
+			string update = ServiceTests.Run("update/update.xml");
+			File.Delete(update);
 			File.AppendAllText(ServiceTests.Run("log/bug.txt"), "plan task test " + ServiceTests.Unique + Environment.NewLine);
 			ServiceTests.Sql("insert into LogTabe (LKind, MID, LTime, LEvent) values ('系统日志', 1, '2000-01-01 00:00:00', ?)", "old " + ServiceTests.Unique);
 			Func<bool> oldLogKept = () => ServiceTests.HasRow(service.GetLog(), "LEvent", "old " + ServiceTests.Unique);
@@ -50,10 +52,11 @@ namespace VirtualMachine.Tests
 				Assert.True(service.SetPlanTime(DateTime.Now.AddMinutes(1).ToString("HH:mm")));
 				Assert.True(service.SetPlanTimeState("Run"));
 				DateTime end = DateTime.Now.AddMinutes(2.5);
-				while (DateTime.Now < end && (oldLogKept() || !File.Exists(uploaded)))
+				while (DateTime.Now < end && (oldLogKept() || !File.Exists(uploaded) || !File.Exists(update)))
 					Thread.Sleep(2000);
 				Assert.False(oldLogKept());
 				Assert.Contains("plan task test " + ServiceTests.Unique, File.ReadAllText(uploaded));
+				Assert.Contains("<version>", File.ReadAllText(update));
 			}
 			finally
 			{
