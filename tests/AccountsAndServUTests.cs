@@ -33,6 +33,10 @@ namespace VirtualMachine.Tests
 			Assert.False(servU.CreateUser("site1", "pw1", dir + "\\other", 10));
 			Assert.True(servU.IsExist("site2"));
 			Assert.Contains("User2=site2|1|0", File.ReadAllText(ini));
+			// a user whose section has no DiskQuota gets one
+			File.WriteAllText(ini, File.ReadAllText(ini).Replace("DiskQuota=1|20971520|616995", ""));
+			Assert.True(servU.ChangeSpaceSize("site2", "30"));
+			Assert.Contains("DiskQuota=1|31457280|0", File.ReadAllText(ini));
 
 			Assert.True(servU.ChangeSpaceSize("site1", "50"));
 			Assert.Contains("DiskQuota=1|52428800|", File.ReadAllText(ini));
@@ -60,6 +64,8 @@ namespace VirtualMachine.Tests
 
 			Assert.True(groups.CreateGroup("webusers", "sites"));
 			Assert.False(groups.CreateGroup("WEBUSERS", "again"));
+			Assert.False(users.CreateUser("site1", "", "web anonymous user"));
+			Assert.False(users.IsExistUser("site1"));
 			Assert.True(users.CreateUser("site1", "pw", "web anonymous user"));
 			Assert.True(users.IsExistUser("site1"));
 			Assert.True(users.IncludeUserToGroup("webusers", "site1"));

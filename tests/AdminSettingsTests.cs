@@ -104,6 +104,8 @@ namespace VirtualMachine.Tests
 			Browser browser = Browser.Admin();
 			browser.Get("databaseManage.aspx");
 			Assert.Matches("<td>" + name + "</td><td>MYSQL</td>.*?停止</td>", browser.Html);
+			// MySQL runs, so the row's buttons are enabled on the first load
+			Assert.DoesNotMatch("(?s)<td>" + name + "</td>((?!</tr>).)*disabled", browser.Html);
 
 			RowButton(browser, name, "启动");
 			Assert.Equal("1", DatabaseTests.Row(service, name)["DBState"].ToString());
@@ -203,13 +205,13 @@ namespace VirtualMachine.Tests
 			}
 
 			Assert.Contains("修改SA密码失败", Post(browser, "c_sa", "wrong", "Button2", "保存"));
-			Assert.Equal(SaPassword, service.GetSaPassword());
+			Assert.Equal(SaPassword, ServiceTests.Config().GetSaPassword());
 			Assert.Contains("修改SA密码成功", Post(browser, "c_sa", SaPassword, "Button2", "保存"));
-			Assert.Equal(SaPassword, service.GetSaPassword());
+			Assert.Equal(SaPassword, ServiceTests.Config().GetSaPassword());
 			Assert.Contains("修改Root密码失败", Post(browser, "c_root", "wrong", "Button3", "保存"));
-			Assert.Equal(RootPassword, service.GetRootPassword());
+			Assert.Equal(RootPassword, ServiceTests.Config().GetRootPassword());
 			Assert.Contains("修改Root密码成功", Post(browser, "c_root", RootPassword, "Button3", "保存"));
-			Assert.Equal(RootPassword, service.GetRootPassword());
+			Assert.Equal(RootPassword, ServiceTests.Config().GetRootPassword());
 		}
 
 		[Fact]

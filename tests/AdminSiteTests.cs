@@ -218,6 +218,8 @@ namespace VirtualMachine.Tests
 			string name = SiteTests.MendedSite(service, out sid);
 			try
 			{
+				// the site bans downloads: the edit keeps that, and its anonymous access
+				ServiceTests.Sql("update IISSiteTable set Script = 'asp,php,ban' where SID = ?", sid);
 				Browser browser = Browser.Admin();
 				browser.Get("siteManage.aspx");
 				string row = Row(Post(browser, "searchDomain", "www." + name + ".test", "Button4", "查询"), name);
@@ -234,7 +236,8 @@ namespace VirtualMachine.Tests
 				Assert.Contains("<string>127.0.0.1:80:two." + name + ".test</string></p>", Site(name).OuterXml);
 				Assert.Equal("127.0.0.1,80,two." + name + ".test", ServiceTests.Sql("select SDomain from IISSiteTable where SID = ?", sid));
 				Assert.Equal("20", ServiceTests.Sql("select SSize from IISSiteTable where SID = ?", sid).ToString());
-				Assert.Equal("asp,", ServiceTests.Sql("select Script from IISSiteTable where SID = ?", sid));
+				Assert.Equal("asp,ban", ServiceTests.Sql("select Script from IISSiteTable where SID = ?", sid));
+				Assert.Equal("1", ServiceTests.Sql("select BAnonymous from IISSiteTable where SID = ?", sid).ToString());
 			}
 			finally
 			{

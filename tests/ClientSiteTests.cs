@@ -75,9 +75,14 @@ namespace VirtualMachine.Tests
 			Assert.Equal("127.0.0.1,80,www." + name + ".test;127.0.0.1,80,two." + name + ".test", Site(name, "SDomain"));
 			Assert.Equal("127.0.0.1:80:www." + name + ".test;127.0.0.1:80:two." + name + ".test", Metabase(name, "p[@n='ServerBindings']/*"));
 			Assert.Contains("two." + name + ".test", browser.Get("vcBase.aspx"));
+			// a domain holding the entries' separator is not added, and the page still opens
+			browser.Submit(new Dictionary<string, string> { { "c_add_domains", "three." + name + ".test;four." + name + ".test" }, { "Button2", "添加" } });
+			Assert.Equal("127.0.0.1,80,www." + name + ".test;127.0.0.1,80,two." + name + ".test", Site(name, "SDomain"));
+			browser.Get("vcBase.aspx");
+			browser.Submit(new Dictionary<string, string> { { "c_add_domains", "www." + name + ".test.cn" }, { "Button2", "添加" } });
 			browser.Get("vcBase.aspx?delDomain=www." + name + ".test");
-			Assert.Equal(";127.0.0.1,80,two." + name + ".test", Site(name, "SDomain"));
-			Assert.Equal("127.0.0.1:80:two." + name + ".test", Metabase(name, "p[@n='ServerBindings']/*"));
+			Assert.Equal(";127.0.0.1,80,two." + name + ".test;127.0.0.1,80,www." + name + ".test.cn", Site(name, "SDomain"));
+			Assert.Equal("127.0.0.1:80:two." + name + ".test;127.0.0.1:80:www." + name + ".test.cn", Metabase(name, "p[@n='ServerBindings']/*"));
 
 			browser.Get("vcBase.aspx");
 			browser.Submit(new Dictionary<string, string> { { "c_sindex", "index.php,default.htm" }, { "Button3", "修改" } });

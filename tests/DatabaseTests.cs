@@ -96,9 +96,11 @@ namespace VirtualMachine.Tests
 		{
 			VirtualMachineService service = ServiceTests.Service();
 			Assert.False(service.SetRootPasword("wrong", "1"));
-			Assert.Equal(RootPassword, service.GetRootPassword());
+			Assert.Equal(RootPassword, ServiceTests.Config().GetRootPassword());
 			Assert.True(service.SetRootPasword(RootPassword, "1"));
-			Assert.Equal(RootPassword, service.GetRootPassword());
+			Assert.Equal(RootPassword, ServiceTests.Config().GetRootPassword());
+			// the service tells only that a password is set
+			Assert.Equal("******", service.GetRootPassword());
 		}
 
 		static string SqlServerState()
@@ -152,9 +154,11 @@ namespace VirtualMachine.Tests
 		{
 			VirtualMachineService service = ServiceTests.Service();
 			Assert.False(service.SetSaPassword("wrong", "1"));
-			Assert.Equal(SaPassword, service.GetSaPassword());
+			Assert.Equal(SaPassword, ServiceTests.Config().GetSaPassword());
 			Assert.True(service.SetSaPassword(SaPassword, "1"));
-			Assert.Equal(SaPassword, service.GetSaPassword());
+			Assert.Equal(SaPassword, ServiceTests.Config().GetSaPassword());
+			// the service tells only that a password is set
+			Assert.Equal("******", service.GetSaPassword());
 		}
 	}
 }

@@ -44,6 +44,12 @@ namespace VirtualMachine.Tests
 			}
 		}
 
+		/// <summary>The web service's settings file, as the service reads it.</summary>
+		internal static XMLControlClass.XMLControl Config()
+		{
+			return new XMLControlClass.XMLControl(Run("VM.WebService/Config/SystemConfig.xml"));
+		}
+
 		internal static bool HasRow(DataSet ds, string column, string value)
 		{
 			return ds.Tables[0].Rows.Cast<DataRow>().Any(r => r[column].ToString() == value);
@@ -80,7 +86,9 @@ namespace VirtualMachine.Tests
 			Assert.True(service.ChangeUserInfo(mid, name, name, "pw2", "456", "x@y.z", "addr2", "remark", "1"));
 			Assert.False(service.Login(name, "pw1", ref uid));
 			Assert.True(service.Login(name, "pw2", ref uid));
-			Assert.True(service.ChangePassword("pw3", mid));
+			Assert.False(service.ChangePassword("pw3", "pw1", mid));
+			Assert.True(service.Login(name, "pw2", ref uid));
+			Assert.True(service.ChangePassword("pw3", "pw2", mid));
 			Assert.True(service.Login(name, "pw3", ref uid));
 
 			Assert.True(service.DeleteUser(mid, "1"));

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using VirtualMachine.ServUControlClass;
+using RemoteService = VirtualMachine.WebServersClass.RemoteService;
 using WebReference;
 using Xunit;
 
@@ -83,6 +84,9 @@ namespace VirtualMachine.Tests
 			string sid;
 			string name = MendedSite(service, out sid);
 			Assert.Equal("127.0.0.1:80:www." + name + ".test", Prop(Site(name), "ServerBindings"));
+			// the remoting service, as the web service reaches it, finds a bound domain as a whole only
+			Assert.True(RemoteService.IsDomainExist("127.0.0.1,80,www." + name + ".test"));
+			Assert.False(RemoteService.IsDomainExist("127.0.0.1,80,www." + name));
 
 			Assert.True(service.StopIISSite(name, "1"));
 			Assert.Equal("4", Prop(Site(name), "ServerState"));
@@ -98,6 +102,7 @@ namespace VirtualMachine.Tests
 				"2099-01-01", "asp,php", "1", "0", "index.php,default.htm", "", "1", ref error), error);
 			XmlNode site = Site(name);
 			Assert.Equal("127.0.0.1:80:www." + name + ".test;127.0.0.1:80:two." + name + ".test", Prop(site, "ServerBindings"));
+			Assert.True(RemoteService.IsDomainExist("127.0.0.1,80,two." + name + ".test"));
 			Assert.Equal("50", Prop(site, "MaxConnections"));
 			Assert.Equal("4", Prop(site, "ServerState"));
 			Assert.Equal("index.php,default.htm", Prop(site.SelectSingleNode("key[@n='Root']"), "DefaultDoc"));
@@ -107,6 +112,8 @@ namespace VirtualMachine.Tests
 			Assert.Equal("pw2", row["SPassword"].ToString());
 			Assert.Equal("20", row["SSize"].ToString());
 			Assert.Contains("U\t" + name + "\tpw2\t", Accounts());
+			// the password changes on the same account: it stays in the sites' group
+			Assert.Matches("G\t" + service.GetGroupName() + "\t.*\t" + name + "(\t|\n)", Accounts());
 			Assert.False(service.ChangeIISSiteInfo(sid, "nosuchsite", "pw2", "20", "50", "", "2099-01-01", "", "1", "0", "", "", "1", ref error));
 
 			Assert.True(service.DeleteIISState(sid, name, "1"));
@@ -115,6 +122,18 @@ namespace VirtualMachine.Tests
 			Assert.DoesNotContain("U\t" + name + "\t", Accounts());
 			Assert.False(Directory.Exists(ServiceTests.Run("wwwroot/" + name)));
 			Assert.Empty(Row(service, name).Tables[0].Rows);
+		}
+
+		[Fact]
+		public void FailedSiteCreationGivesBackItsPoolCount()
+		{
+			VirtualMachineService service = ServiceTests.Service();
+			// a site named as the sites' group: its local user cannot be made, the remoting service answers false
+			string name = service.GetGroupName(), error = "";
+			object before = ServiceTests.Sql("select total(PCount) from AppPoolTable");
+			Assert.False(service.CreateIISSite("1", name, "pw", "10", "100", "127.0.0.1,80,www." + name + ".test", "2026-01-01", "2099-01-01", "asp", "0", "1", "index.htm", "", ref error));
+			Assert.Contains("创建用户失败", error);
+			Assert.Equal(before, ServiceTests.Sql("select total(PCount) from AppPoolTable"));
 		}
 
 		[Fact]
@@ -168,6 +187,9 @@ namespace VirtualMachine.Tests
 			Assert.True(Directory.GetFiles(ServiceTests.Run("MetaBack"), "iis" + ServiceTests.Unique + ".MD*").Any());
 			service.DeleteBackupFile("0", "iis" + ServiceTests.Unique + ".IISBak", "1");
 			Assert.False(File.Exists(file.Replace('\\', '/')));
+			File.WriteAllText(ServiceTests.Run("databackup/db" + ServiceTests.Unique + ".xml"), "");
+			Assert.True(RemoteService.DeleteBackup("db" + ServiceTests.Unique + ".xml"));
+			Assert.False(File.Exists(ServiceTests.Run("databackup/db" + ServiceTests.Unique + ".xml")));
 
 			string[] pools = service.GetAppPool();
 			XmlDocument metabase = new XmlDocument();

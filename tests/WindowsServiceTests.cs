@@ -31,7 +31,8 @@ namespace VirtualMachine.Tests
 
 		/// <summary>
 		/// At the plan time the service deletes logs older than LogData days and uploads log\bug.txt
-		/// to the bug-report FTP server; it also downloads the update XML into update\.
+		/// to the bug-report FTP server; it also downloads the update XML into update\, and with a
+		/// new version the update file that it names.
 		/// </summary>
 		[Fact]
 		public void PlanTaskRunsAtItsTime()
@@ -41,6 +42,11 @@ namespace VirtualMachine.Tests
 			File.Delete(uploaded);
 			string update = ServiceTests.Run("update/update.xml");
 			File.Delete(update);
+			// a new version whose update file has a plain address (no query string)
+			string manifest = File.ReadAllText(ServiceTests.Run("update-server/update.xml")), tool = "tool" + ServiceTests.Unique + ".txt";
+			File.WriteAllText(ServiceTests.Run("update-server/" + tool), "update " + ServiceTests.Unique);
+			File.WriteAllText(ServiceTests.Run("update-server/update.xml"), manifest.Replace("<version>1.0</version>", "<version>" + ServiceTests.Unique + "</version>")
+				.Replace("<updatefile></updatefile>", "<updatefile>http://127.0.0.1:" + (Environment.GetEnvironmentVariable("VM_PORT") ?? "8080") + "/update-server/" + tool + "</updatefile>"));
 			File.AppendAllText(ServiceTests.Run("log/bug.txt"), "plan task test " + ServiceTests.Unique + Environment.NewLine);
 			ServiceTests.Sql("insert into LogTabe (LKind, MID, LTime, LEvent) values ('系统日志', 1, '2000-01-01 00:00:00', ?)", "old " + ServiceTests.Unique);
 			Func<bool> oldLogKept = () => ServiceTests.HasRow(service.GetLog(), "LEvent", "old " + ServiceTests.Unique);
@@ -52,14 +58,17 @@ namespace VirtualMachine.Tests
 				Assert.True(service.SetPlanTime(DateTime.Now.AddMinutes(1).ToString("HH:mm")));
 				Assert.True(service.SetPlanTimeState("Run"));
 				DateTime end = DateTime.Now.AddMinutes(2.5);
-				while (DateTime.Now < end && (oldLogKept() || !File.Exists(uploaded) || !File.Exists(update)))
+				while (DateTime.Now < end && (oldLogKept() || !File.Exists(uploaded) || !File.Exists(update) || !File.Exists(ServiceTests.Run("update/" + tool))))
 					Thread.Sleep(2000);
 				Assert.False(oldLogKept());
 				Assert.Contains("plan task test " + ServiceTests.Unique, File.ReadAllText(uploaded));
 				Assert.Contains("<version>", File.ReadAllText(update));
+				Assert.Equal("update " + ServiceTests.Unique, File.ReadAllText(ServiceTests.Run("update/" + tool)));
 			}
 			finally
 			{
+				File.WriteAllText(ServiceTests.Run("update-server/update.xml"), manifest);
+				File.WriteAllText(ServiceTests.Run("config/version.txt"), "1.0");
 				service.SetPlanTime(time);
 				service.SetPlanTimeState(state);
 			}

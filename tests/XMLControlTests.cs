@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using VirtualMachine.XMLControlClass;
 using Xunit;
 
@@ -52,6 +53,9 @@ namespace VirtualMachine.Tests
 			index[3] = "index.php,default.php";
 			Assert.True(xml.SetIndex(index));
 			Assert.Equal(index, xml.GetIndex());
+			// a shorter list sets the first entries and keeps the rest
+			Assert.True(xml.SetIndex(new List<string> { "home.htm" }));
+			Assert.Equal(new[] { "home.htm" }.Concat(index.Skip(1)), xml.GetIndex());
 
 			List<string> scripts = new List<string> { "a", "b", "c", "d", "e", "f" };
 			Assert.True(xml.SetScripts(scripts));

@@ -35,6 +35,10 @@ namespace VirtualMeachineService
 		private System.ComponentModel.IContainer components = null;
 
         private VMWeb.VirtualMachineService serv;
+        /// <summary>
+        /// 计划任务最后执行的分钟 (定时器每50秒触发, 同一分钟只执行一次)
+        /// </summary>
+        private string planDone = "";
 
         /// <summary>
         /// 清理所有正在使用的资源。
@@ -170,8 +174,9 @@ namespace VirtualMeachineService
 
             if (hourtimes[0] == DateTime.Now.Hour.ToString())
             {
-                if (hourtimes[1] == DateTime.Now.Minute.ToString())
+                if (hourtimes[1] == DateTime.Now.Minute.ToString() && planDone != DateTime.Now.ToString("yyyyMMddHHmm"))
                 {
+                    planDone = DateTime.Now.ToString("yyyyMMddHHmm");
                     //删除日志
 
                     serv.DeleteLog();
@@ -358,7 +363,7 @@ namespace VirtualMeachineService
                     }
                     else
                     {
-                        System.IO.File.Create(vms + "\\config\\version.txt");
+                        System.IO.File.Create(vms + "\\config\\version.txt").Close();
                     }
                     //将区域版本写入
                     System.IO.File.WriteAllText(vms + "\\config\\version.txt", versionNode.InnerText);
@@ -428,9 +433,9 @@ namespace VirtualMeachineService
                     {
                         System.Diagnostics.Process.Start(vms + "\\update\\" + filename);
                     }
-                    catch
+                    catch (Exception ex)
                     {
-                       
+                        LogClass.WriteLog("VMService.cs", 438, ex.Message);
                     }
                 }
             }
@@ -451,7 +456,8 @@ namespace VirtualMeachineService
             if (url != "" && url != null)
             {
                 //取得下载文件的名称
-                string fileName = url.Substring(url.LastIndexOf("/") + 1, url.LastIndexOf("?") - url.LastIndexOf("/") - 1);
+                int nameEnd = url.LastIndexOf("?") > url.LastIndexOf("/") ? url.LastIndexOf("?") : url.Length;
+                string fileName = url.Substring(url.LastIndexOf("/") + 1, nameEnd - url.LastIndexOf("/") - 1);
 
                 WebClient client = new WebClient();
 

@@ -95,6 +95,7 @@ namespace VirtualMachine.RemotingControlClass
                 return bState;
             }
             bState = usercontrol.IncludeUserToGroup(usergroup, siteName);
+            string newDir = Directory.Exists(filePath) ? "" : filePath;//回滚只删除这里新建的文件夹
             if (!Directory.Exists(filePath))
             {
                 Directory.CreateDirectory(filePath, DirAccessControl(siteName));
@@ -107,7 +108,7 @@ namespace VirtualMachine.RemotingControlClass
             bState = servUControl.CreateUser(siteName, password, filePath, int.Parse(size));//创建ServU用户
             if (!bState)
             {
-                CreateSiteRollBack(siteName, filePath, "", "");
+                CreateSiteRollBack(siteName, newDir, "", "");
                 ErrorMessage = "创建ServU用户失败. 错误信息: " + servUControl.Error_CreateMessage;
                 return bState;
             }
@@ -115,7 +116,7 @@ namespace VirtualMachine.RemotingControlClass
             bState = iisSiteControl.CreateState(siteName, password, 80, int.Parse(connects), IPS, domains, filePath, indexes, AppPoolName, SetScripts(script,theScripts));
             if (!bState)
             {
-                CreateSiteRollBack(siteName, filePath, siteName, "");
+                CreateSiteRollBack(siteName, newDir, siteName, "");
                 ErrorMessage = "IIS站点创建失败. 错误信息: " + iisSiteControl.Error_CreateStateMessage;
             }
             return bState;
@@ -135,6 +136,7 @@ namespace VirtualMachine.RemotingControlClass
                 return bState;
             }
             bState = usercontrol.IncludeUserToGroup(usergroup, siteName);
+            string newDir = Directory.Exists(filePath) ? "" : filePath;//回滚只删除这里新建的文件夹
             if (!Directory.Exists(filePath))
             {
                 Directory.CreateDirectory(filePath, DirAccessControl(siteName));
@@ -147,7 +149,7 @@ namespace VirtualMachine.RemotingControlClass
             bState = servUControl.CreateUser(siteName, password, filePath, int.Parse(size),false);
             if (!bState)
             {
-                CreateSiteRollBack(siteName, filePath, "", "");
+                CreateSiteRollBack(siteName, newDir, "", "");
                 ErrorMessage = "创建ServU用户失败. 错误信息: " + servUControl.Error_CreateMessage;
                 return bState;
             }
@@ -155,7 +157,7 @@ namespace VirtualMachine.RemotingControlClass
             bState = iisSiteControl.CreateSite(siteName, password, 80, int.Parse(connects), IPS, domains, filePath, indexes, AppPoolName, SetScripts(script, theScripts),ref siteId);
             if (!bState)
             {
-                CreateSiteRollBack(siteName, filePath, siteName, "");
+                CreateSiteRollBack(siteName, newDir, siteName, "");
                 ErrorMessage = "IIS站点创建失败. 错误信息: " + iisSiteControl.Error_CreateStateMessage;
             }
             return bState;
@@ -391,13 +393,7 @@ namespace VirtualMachine.RemotingControlClass
             //首先修改密码
             if (password != "")
             {
-                bState = usercontrol.DeleteUser(name);//删除系统用户，（因为系统用户暂时暂时不再使用密码，所以如果需要更改密码，只需要删除用户，再重新创建用户即可）
-                if (!bState)
-                {
-                    ErrorMessage = usercontrol.error_DeleteUserMessage;
-                    return bState;
-                }
-                bState = usercontrol.CreateUser(name, password, "RalmeZa user");//创建系统用户，（同上）
+                bState = usercontrol.ChangeUserPasswrord(name, password, oldpassword);//修改系统用户密码，用户本身（组、目录权限）不变
                 if (!bState)
                 {
                     ErrorMessage = usercontrol.error_ChangeUserPassword;
@@ -477,8 +473,8 @@ namespace VirtualMachine.RemotingControlClass
         {
             bool bState = false;
             bState = iisSiteControl.DeleteSite(siteName);//删除站点
-            bState = servUControl.DeleteUser(siteName);//删除serv用户
-            bState = usercontrol.DeleteUser(siteName);//删除系统匿名用户
+            bState = servUControl.DeleteUser(siteName) && bState;//删除serv用户
+            bState = usercontrol.DeleteUser(siteName) && bState;//删除系统匿名用户
             if (Directory.Exists(dirPath) && bDelDir)//删除web数据文件夹
             {
                 Directory.Delete(dirPath, true);
@@ -603,6 +599,7 @@ namespace VirtualMachine.RemotingControlClass
                 {
                     File.Delete(backupFile);
                 }
+                bState = true;
             }
             catch
             { 
@@ -800,7 +797,8 @@ namespace VirtualMachine.RemotingControlClass
         {
             bool bState = false;
             bState = usercontrol.CreateUser(name, passWord, comment);
-            bState = usercontrol.IncludeUserToGroup(groupName, name);
+            if (bState)
+                bState = usercontrol.IncludeUserToGroup(groupName, name);
             return bState;
         }
 

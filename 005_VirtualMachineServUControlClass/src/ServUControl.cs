@@ -248,8 +248,7 @@ namespace VirtualMachine.ServUControlClass
                 _error_DeleteUserMessage = "用户不存在";
                 return result;
             }
-            ServUManager.DeleteUser(name, _servUPath);
-            result = true;
+            result = ServUManager.DeleteUser(name, _servUPath);
             return result;
         }
         /// <summary>

@@ -180,6 +180,10 @@ namespace VirtualMachine.ServUControlClass
             string SpaceSize = a.IniReadValue(key, "DiskQuota");
             a.IniWriteValue("GLOBAL", "ReloadSettings", "True");
             string[] spaces = SpaceSize.Split('|');
+            if (spaces.Length < 3)
+            {
+                spaces = new string[] { "1", "", "0" };//没有DiskQuota时启用配额，已用空间为0
+            }
             long s = long.Parse(size) * 1024 * 1024;
             if (s == 0)
             {
@@ -327,6 +331,7 @@ namespace VirtualMachine.ServUControlClass
                     a.IniWriteValue(key, "Timeout", null);
                     a.IniWriteValue(key, "SessionTimeOut", null);
                     a.IniWriteValue(key, "Access1", null);
+                    a.IniWriteValue(key, "Enable", null);
 
                     for (; ; )
                     {

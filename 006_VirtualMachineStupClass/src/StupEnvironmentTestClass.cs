@@ -56,7 +56,7 @@ namespace VirtualMachine.StupClass
                 {
                     pvc[i] = "1,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,0,ASP.NET v2.0.50727,ASP.NET v2.0.50727";
                     des.CommitChanges();
-                    // This returns without reaching des.Close.
+                    des.Close();
                     return true;
                 }
             }
@@ -79,11 +79,10 @@ namespace VirtualMachine.StupClass
                InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.None,
                AccessControlType.Allow));
 
+            // Power Users may read the framework's files but not change them.
             Sec.AddAccessRule(new FileSystemAccessRule(new NTAccount("Power Users"),
-                FileSystemRights.ReadData | FileSystemRights.WriteData | FileSystemRights.AppendData |
-                FileSystemRights.ReadExtendedAttributes | FileSystemRights.WriteExtendedAttributes |
-                FileSystemRights.ReadAttributes | FileSystemRights.WriteAttributes | 
-                FileSystemRights.ReadPermissions, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
+                FileSystemRights.ReadData | FileSystemRights.ReadExtendedAttributes |
+                FileSystemRights.ReadAttributes | FileSystemRights.ReadPermissions, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                 PropagationFlags.None, AccessControlType.Allow));
             // NTAccount names are resolved only when the ACL is applied. An account name that does
             // not exist makes SetAccessControl throw.

@@ -209,8 +209,7 @@ namespace VirtualMachine.UserGroupClass
 			return true;
 		}
 		/// <summary>
-		/// Null means failure. An empty list can also come from an enumeration that failed
-		/// silently.
+		/// Null means failure.
 		/// </summary>
 		public List<WinGroupManager.Group> GetGroups()
 		{
@@ -301,10 +300,10 @@ namespace VirtualMachine.UserGroupClass
 		public struct LOCALGROUP_MEMBERS_INFO_1
 		{
 			/// <summary>
-			/// The SID pointer is declared as an int. Its size decides where lgrmi1_name falls
+			/// The SID pointer is pointer-sized. Its size decides where lgrmi1_name falls
 			/// within each entry.
 			/// </summary>
-			public int lgrmi1_sid;
+			public IntPtr lgrmi1_sid;
 			public int lgrmi1_sidusage;
 			public string lgrmi1_name;
 		}
@@ -347,9 +346,13 @@ namespace VirtualMachine.UserGroupClass
 			process.StartInfo.Arguments = string.Format("localgroup \"{0}\" /add /COMMENT:\"{1}\"", SanitizeArgument(group.GroupName), SanitizeArgument(group.Comment));
 			process.StartInfo.CreateNoWindow = true;
 			process.Start();
-			// This waits for net.exe to finish, but the exit code is never read, so a failure goes
-			// unreported.
+			// This waits for net.exe to finish; a non-zero exit code is a failure.
 			process.WaitForExit();
+			if (process.ExitCode != 0)
+			{
+				process.Close();
+				throw new Exception("组创建失败");
+			}
 			process.Close();
 		}
 		// 删除组
@@ -473,9 +476,11 @@ namespace VirtualMachine.UserGroupClass
 			int resumeHandle;
 			IntPtr buffer;
 			List<WinGroupManager.Group> list = new List<WinGroupManager.Group>();
-			// The status is ignored here as well. An enumeration error gives an empty list, which
-			// callers cannot tell apart from a machine that has no groups.
-			WinGroupManager.NetLocalGroupEnum(null, 1, out buffer, -1, out entriesRead, out totalEntries, out resumeHandle);
+			// An enumeration error throws, so it is not taken for a machine that has no groups.
+			if (WinGroupManager.NetLocalGroupEnum(null, 1, out buffer, -1, out entriesRead, out totalEntries, out resumeHandle) != 0)
+			{
+				throw new Exception("获取组失败");
+			}
 			if (entriesRead > 0)
 			{
 				WinGroupManager.LOCALGROUP_INFO_1[] array = new WinGroupManager.LOCALGROUP_INFO_1[entriesRead];
@@ -505,15 +510,17 @@ namespace VirtualMachine.UserGroupClass
 			int resumeHandle;
 			IntPtr buffer;
 			List<string> list = new List<string>();
-			// The return status is ignored, so a failed call yields an empty list and no
-			// exception.
-			WinGroupManager.NetLocalGroupGetMembers(null, groupName, 1, out buffer, -1, out entriesRead, out totalEntries, out resumeHandle);
+			// A failed call throws, so it is not taken for an empty group.
+			if (WinGroupManager.NetLocalGroupGetMembers(null, groupName, 1, out buffer, -1, out entriesRead, out totalEntries, out resumeHandle) != 0)
+			{
+				throw new Exception("获取组成员失败");
+			}
 			if (entriesRead > 0)
 			{
 				WinGroupManager.LOCALGROUP_MEMBERS_INFO_1[] array = new WinGroupManager.LOCALGROUP_MEMBERS_INFO_1[entriesRead];
 				IntPtr ptr = buffer;
 				// The stride is the managed size of LOCALGROUP_MEMBERS_INFO_1. Reading lgrmi1_name
-				// depends on the offset that follows from the two int fields before it.
+				// depends on the offset that follows from the SID pointer and the int before it.
 				for (int i = 0; i < entriesRead; i++)
 				{
 					array[i] = (WinGroupManager.LOCALGROUP_MEMBERS_INFO_1)Marshal.PtrToStructure(ptr, typeof(WinGroupManager.LOCALGROUP_MEMBERS_INFO_1));

@@ -172,8 +172,8 @@ namespace VirtualMachine.XMLControlClass
         }
 
         /// <summary>
-        /// The whole list is written back in one save; with an empty Index nothing is written and
-        /// the file is saved unchanged.
+        /// The whole list is written back in one save; with an empty Index or an empty list
+        /// nothing is written and the file is saved unchanged.
         /// </summary>
         public bool SetIndex(List<string> scripts)
         {
@@ -191,7 +191,7 @@ namespace VirtualMachine.XMLControlClass
             XmlNode IndexNode = VirtualMachineSet.SelectSingleNode("Index");
 
             XmlNode scriptNode = IndexNode.FirstChild;
-            if (scriptNode != null)
+            if (scriptNode != null && scripts.Count > 0)
             {
                 // The list is written over the existing child nodes in document order; no nodes
                 // are added or removed, so the node count in the file stays fixed.
@@ -199,10 +199,10 @@ namespace VirtualMachine.XMLControlClass
                 scriptNode = scriptNode.NextSibling;
             }
 
-            // The loop runs until the nodes run out, not the list, so scripts needs at least one
-            // entry per child of Index. Extra entries are ignored. Example: with 3 children,
+            // The loop runs until the nodes or the list run out: a shorter list leaves the later
+            // children as they are, and extra entries are ignored. Example: with 3 children,
             // entries 0 to 2 are written and a 4th entry is never read.
-            for (int i = 1;scriptNode != null ;i++)
+            for (int i = 1; scriptNode != null && i < scripts.Count; i++)
             {
                 scriptNode.InnerText = scripts[i];
                 scriptNode = scriptNode.NextSibling;

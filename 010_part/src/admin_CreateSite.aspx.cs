@@ -148,7 +148,7 @@ public partial class admin_createSite : System.Web.UI.Page
         }
         if (ban)
         {
-            scripts = scripts + ",ban";
+            scripts = scripts.TrimEnd(',') + ",ban";
         }
 
         string iusrstate = "0";

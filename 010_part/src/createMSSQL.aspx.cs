@@ -75,7 +75,7 @@ public partial class admin_createMSSQL : System.Web.UI.Page
             stopdate = createdate;
         }
         string filepath = "";
-        // When creation fails, the out value is added to the error message, so it is URL-encoded
+        // When creation fails, the ref value is added to the error message, so it is URL-encoded
         // in the redirect.
         if (vmService.CreateDateBase(Session["uid"].ToString(), dbname, password, "MSSQL", dbsize, createdate, stopdate, "", remark, ref filepath))
         {

@@ -20,14 +20,14 @@ public partial class admin_databaseManage : System.Web.UI.Page
             Response.Write("<script language='javascript'>alert('登录超时!请重新登录...');top.window.location.href='login.htm';</script>");
             Response.End();
         }
-        if (!IsPostBack)
-        {
-            bindForm();
-        }
         // Both service checks run on every request, before the grid binds in the same load,
         // because RowDataBound reads these fields while it binds.
         mssql = vmService.TestMsSQL();
         mysql = vmService.TestMySQL();
+        if (!IsPostBack)
+        {
+            bindForm();
+        }
     }
 
     protected void GridView1_SelectedIndexChanged(object sender, EventArgs e)
@@ -82,24 +82,24 @@ public partial class admin_databaseManage : System.Web.UI.Page
                 cell.ForeColor = Color.Green;
             }
 
-            // The buttons are enabled only when the matching engine test failed. A type other than
+            // The buttons are disabled when the matching engine test failed. A type other than
             // MSSQL or MYSQL leaves them as the markup sets them.
             if (e.Row.Cells[1].Text.ToUpper() == "MSSQL")
             {
                 if (!mssql)
                 {
-                    bt1.Enabled = true;
-                    bt2.Enabled = true;
-                    bt3.Enabled = true;
+                    bt1.Enabled = false;
+                    bt2.Enabled = false;
+                    bt3.Enabled = false;
                 }
             }
             if (e.Row.Cells[1].Text.ToUpper() == "MYSQL")
             {
                 if (!mysql)
                 {
-                    bt1.Enabled = true;
-                    bt2.Enabled = true;
-                    bt3.Enabled = true;
+                    bt1.Enabled = false;
+                    bt2.Enabled = false;
+                    bt3.Enabled = false;
                 }
             }
         }

@@ -50,11 +50,13 @@ public partial class admin_showError : System.Web.UI.Page
     }
 
     /// <summary>
-    /// A colon before the first /, ? or # marks a scheme such as javascript: or http:, so such
-    /// targets fall back to history.go(-1).
+    /// A colon before the first /, ? or # marks a scheme such as javascript: or http:, and a
+    /// leading // or \\ (in either mix) names another host, so such targets fall back to
+    /// history.go(-1).
     /// </summary>
     private static bool IsLocalUrl(string url)
     {
+        if (url.Length > 1 && (url[0] == '/' || url[0] == '\\') && (url[1] == '/' || url[1] == '\\')) return false;
         foreach (char c in url)
         {
             if (c == ':') return false;

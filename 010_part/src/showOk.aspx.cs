@@ -49,10 +49,12 @@ public partial class admin_showOk : System.Web.UI.Page
     }
 
     /// <summary>
-    /// This is the same rule as showError: a colon before the first /, ? or # rejects the target.
+    /// This is the same rule as showError: a colon before the first /, ? or # rejects the target,
+    /// and so does a leading // or \\ (another host).
     /// </summary>
     private static bool IsLocalUrl(string url)
     {
+        if (url.Length > 1 && (url[0] == '/' || url[0] == '\\') && (url[1] == '/' || url[1] == '\\')) return false;
         foreach (char c in url)
         {
             if (c == ':') return false;

@@ -43,6 +43,10 @@ public partial class admin_updateSite : System.Web.UI.Page
         {
             c_runnow.Checked = true;
         }
+        if (dr[0]["BAnonymous"].ToString() == "1")
+        {
+            c_allownoname.Checked = true;
+        }
         if (dr[0]["StopDate"].ToString() == dr[0]["CreateDate"].ToString())
         {
             c_nodate.Checked = true;
@@ -71,6 +75,9 @@ public partial class admin_updateSite : System.Web.UI.Page
                     break;
                 case "asp.net2":
                     c_asp2.Checked = true;
+                    break;
+                case "ban":
+                    c_ban.Checked = true;
                     break;
             }     
         }
@@ -175,7 +182,7 @@ public partial class admin_updateSite : System.Web.UI.Page
       if (cgi) { ss += "cgi,"; }
       if (asp1) { ss += "asp.net1,"; }
       if (asp2) { ss += "asp.net2"; }
-      if (ban) { ss += ",ban"; }
+      if (ban) { ss = ss.TrimEnd(',') + ",ban"; }
       //允许匿名
       string no="0";
       string run = "0";

@@ -113,9 +113,9 @@ public partial class admin_updateUser : System.Web.UI.Page
             if (vmService.ChangeUserInfo(id, c_Rname, c_Mname, c_Mpassword2, c_Phone, c_Email, c_Address, c_Reamrk,Session["uid"].ToString()))
             {
                 // [!] stands in for & inside the goback value, since a bare & would end that
-                // parameter. showOk turns it back into &. A missing pageIndex parameter throws
-                // here.
-                Response.Redirect("showOk.aspx?message=修改用户成功!&goback=userManage.aspx?[!]pageIndex=" + Request.QueryString["pageIndex"].ToString());
+                // parameter. showOk turns it back into &. A missing pageIndex parameter gives an
+                // empty one.
+                Response.Redirect("showOk.aspx?message=修改用户成功!&goback=userManage.aspx?[!]pageIndex=" + Request.QueryString["pageIndex"]);
             }
             else
             {

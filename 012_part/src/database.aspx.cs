@@ -44,7 +44,7 @@ public partial class client_database : System.Web.UI.Page
         DataSet dbinfo = vmService.GetClientDB(dbid);
         if (dbinfo == null)
         {
-            Response.Redirect("database.aspx");
+            Response.Redirect("login.htm");
             return;
         }
         dv = dbinfo.Tables[0].DefaultView;

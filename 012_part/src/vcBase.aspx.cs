@@ -101,7 +101,7 @@ public partial class client_vcBase : System.Web.UI.Page
     public void delDomain(string domain)
     {
         string vmState = "";
-        sdomain = System.Text.RegularExpressions.Regex.Replace(sdomain, System.Text.RegularExpressions.Regex.Escape(vmService.GetIP()+",80,"+ domain), "");
+        sdomain = string.Join(";", Array.ConvertAll(sdomain.Split(';'), d => d == vmService.GetIP() + ",80," + domain ? "" : d));
         if (vmService.ChangeIISSiteInfo(sid, sname, spassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark,"0", ref vmState))
         {
             Response.Write("<script language='javascript'>location.href='vcBase.aspx';</script>");
@@ -157,7 +157,8 @@ public partial class client_vcBase : System.Web.UI.Page
     protected void Button2_ServerClick(object sender, EventArgs e)
     {
         string add_domain = c_add_domains.Value;
-        if (add_domain != "")
+        // ';' separates the stored entries, so a domain may not hold it.
+        if (add_domain != "" && add_domain.IndexOf(';') < 0)
         {
 
             StringBuilder domainStr = new StringBuilder();

@@ -61,12 +61,10 @@ namespace VirtualMachine.UserClass
                 _error_CreateUserMessage = "用户名为空";
                 return flag;
             }
-            // An empty password only records a message here and does not stop the method. Creation
-            // still goes ahead, and on success the message stays set even though the result is
-            // true.
             if (passWord == "" || passWord == null)
             {
                 _error_CreateUserMessage = "密码为空";
+                return flag;
             }
             WinUserManager.User user = new WinUserManager.User();
             user.UserName = name;

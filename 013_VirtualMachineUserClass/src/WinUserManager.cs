@@ -30,6 +30,12 @@ namespace VirtualMachine.UserClass
             public UInt32 usri1_flags;
             public string usri1_script_path;
         }
+        //修改用户备注的结构
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct USER_INFO_1007
+        {
+            public string usri1007_comment;
+        }
         //目录服务。。。。。
         public enum UserFlags : uint
         {
@@ -105,6 +111,9 @@ namespace VirtualMachine.UserClass
         private static extern int NetUserSetInfo([MarshalAs(UnmanagedType.LPWStr)] string servername, [MarshalAs(UnmanagedType.LPWStr)] string username, int level, ref USER_INFO_1 buf, int error);
 
         [DllImport("Netapi32.dll", CharSet = CharSet.Unicode)]
+        private static extern int NetUserSetInfo([MarshalAs(UnmanagedType.LPWStr)] string servername, [MarshalAs(UnmanagedType.LPWStr)] string username, int level, ref USER_INFO_1007 buf, int error);
+
+        [DllImport("Netapi32.dll", CharSet = CharSet.Unicode)]
         private static extern int NetUserChangePassword([MarshalAs(UnmanagedType.LPWStr)] string domainname, [MarshalAs(UnmanagedType.LPWStr)] string username,
                                                 [MarshalAs(UnmanagedType.LPWStr)] string oldpassword, [MarshalAs(UnmanagedType.LPWStr)] string newpassword);
 
@@ -146,6 +155,11 @@ namespace VirtualMachine.UserClass
             m_Process.StartInfo.CreateNoWindow = true;
             m_Process.Start();
             m_Process.WaitForExit();
+            if (m_Process.ExitCode != 0)
+            {
+                m_Process.Close();
+                throw new Exception("用户创建失败");
+            }
             m_Process.Close();
 
             // net.exe cannot turn off password expiry, so the new account is looked up through WMI
@@ -300,7 +314,7 @@ namespace VirtualMachine.UserClass
             }
             catch (Exception ae)
             {
-                if (ae.Message.IndexOf("找不到用户名") > 0)
+                if (ae.Message.IndexOf("找不到用户名") >= 0)
                     return false;
                 else
                     throw ae;
@@ -415,9 +429,10 @@ namespace VirtualMachine.UserClass
             if (NetUserGetInfo(null, userName, 1, out iter) != 0)
                 throw new Exception("获取用户信息失败");
 
-            // The buffer returned by NetUserGetInfo is never freed. The password field is not
+            // The strings are copied out before the buffer is freed. The password field is not
             // filled in by this call, so Password comes back empty.
             user = (USER_INFO_1)Marshal.PtrToStructure(iter, typeof(USER_INFO_1));
+            NetApiBufferFree(iter);
 
             User us = new User();
             us.Comment = user.comment;
@@ -433,11 +448,10 @@ namespace VirtualMachine.UserClass
         /// <param name="user"></param>
         public static void ChangeUserInfoByWinAPI(string userName, User user)
         {
-            // Only the comment is set. All other level-1 fields go to the system as their
-            // defaults, including an empty name and password.
-            USER_INFO_1 user1 = new USER_INFO_1();
-            user1.comment = user.Comment;
-            if (NetUserSetInfo(null, userName, 1, ref user1, 0) != 0)
+            // Level 1007 sets only the comment; the account's other fields stay as they are.
+            USER_INFO_1007 user1 = new USER_INFO_1007();
+            user1.usri1007_comment = user.Comment;
+            if (NetUserSetInfo(null, userName, 1007, ref user1, 0) != 0)
                 throw new Exception("信息修改失败");            
         }
 
@@ -501,10 +515,9 @@ namespace VirtualMachine.UserClass
             IntPtr bufptr;
             List<string> list = new List<string>();
 
-            // The buffer is limited to 1024 bytes, so a user in many groups may get back fewer
-            // than totalentries. The returned status is not checked. Only the entries that were
-            // read are used.
-            int ntStatus = NetUserGetLocalGroups(null, userName, 0,0,out bufptr, 1024, out entriesread, out totalentries);
+            // -1 asks for every entry in one buffer. The returned status is not checked. Only the
+            // entries that were read are used.
+            int ntStatus = NetUserGetLocalGroups(null, userName, 0,0,out bufptr, -1, out entriesread, out totalentries);
             
             if (entriesread > 0)
             {

@@ -1,8 +1,8 @@
 /* Stand-in for netapi32's local user and group functions, loaded by Mono as libnetapi32.so
  * ("netapi32.dll") and libNetapi32.so ("Netapi32.dll") for UserClass (013) and UserGroupClass (007).
- * Only NetUserAdd (level 1), NetUserEnum (0), NetUserDel, NetLocalGroupAdd (0, 1),
- * NetLocalGroupEnum (0, 1), NetLocalGroupDel, NetLocalGroupAddMembers (3), NetLocalGroupSetInfo
- * (0: rename) and NetApiBufferFree. Strings are UTF-16 (LPWStr), structs as on Windows x64.
+ * Only NetUserAdd (level 1), NetUserEnum (0), NetUserDel, NetUserChangePassword,
+ * NetLocalGroupAdd (0, 1), NetLocalGroupEnum (0, 1), NetLocalGroupDel, NetLocalGroupAddMembers (3),
+ * NetLocalGroupSetInfo (0: rename) and NetApiBufferFree. Strings are UTF-16 (LPWStr), structs as on Windows x64.
  * Store: $VM_ACCOUNTS_DIR/accounts.txt (else ./accounts/accounts.txt), UTF-8, one account a line,
  * fields split by tabs:
  *   U <name> <password> <flags> <comment>
@@ -26,7 +26,7 @@ typedef struct { wc *name, *password; int password_age, priv; wc *home_dir, *com
 typedef struct { wc *name, *comment; } LOCALGROUP_INFO_1;
 
 enum {
-	OK = 0, ERROR_ACCESS_DENIED = 5, ERROR_INVALID_PARAMETER = 87, ERROR_INVALID_LEVEL = 124,
+	OK = 0, ERROR_ACCESS_DENIED = 5, ERROR_INVALID_PASSWORD = 86, ERROR_INVALID_PARAMETER = 87, ERROR_INVALID_LEVEL = 124,
 	ERROR_MEMBER_IN_ALIAS = 1378, ERROR_ALIAS_EXISTS = 1379, ERROR_NO_SUCH_MEMBER = 1387,
 	NERR_GroupNotFound = 2220, NERR_UserNotFound = 2221, NERR_GroupExists = 2223, NERR_UserExists = 2224
 };
@@ -279,6 +279,26 @@ int NetUserDel(const wc *server, const wc *user)
 			char *f = fld(L[i], k);
 			memmove(f - 1, f + strcspn(f, "\t"), strlen(f + strcspn(f, "\t")) + 1);
 		}
+	return done(1, OK);
+}
+
+/* The old password must match; flags, comment and group memberships stay. */
+int NetUserChangePassword(const wc *domain, const wc *user, const wc *oldpassword, const wc *newpassword)
+{
+	int rc = load(), i;
+	char *pw, *line;
+	if (rc)
+		return rc;
+	pw = u8(newpassword);
+	if ((i = find('U', u8(user))) < 0)
+		return done(0, NERR_UserNotFound);
+	if (strcmp(field(L[i], 2), u8(oldpassword)))
+		return done(0, ERROR_INVALID_PASSWORD);
+	if (bad(pw, 0))
+		return done(0, ERROR_INVALID_PARAMETER);
+	line = fmt("U\t%s\t%s\t%s", field(L[i], 1), pw, fld(L[i], 3));
+	free(L[i]);
+	L[i] = line;
 	return done(1, OK);
 }
 

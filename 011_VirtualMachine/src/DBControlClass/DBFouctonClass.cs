@@ -221,13 +221,15 @@ namespace VirtualMachine.DBControlClass
 			get { return _Error_ChangePW; }
 		}
 
-		public bool ChangePassword(string newPassword, string Mid)
+		public bool ChangePassword(string newPassword, string oldPassword, string Mid)
 		{
 			_Error_ChangePW = "";
-			string commandText = "update ManagerTable set MPassword = ? where MID = ?";
+			// Only the holder of the current password changes it: otherwise no row matches.
+			string commandText = "update ManagerTable set MPassword = ? where MID = ? and MPassword = ?";
 			IDataParameter password = GetDataParameter("@MPassword", cryption.Encrypt(newPassword), ParameterDirection.Input, DbType.String);
 			IDataParameter mid = GetDataParameter("@Mid", Mid.ToString(), ParameterDirection.Input, DbType.Int32);
-			IDataParameter[] parameters = new IDataParameter[2] { password, mid };
+			IDataParameter oldpassword = GetDataParameter("@OldPassword", cryption.Encrypt(oldPassword), ParameterDirection.Input, DbType.String);
+			IDataParameter[] parameters = new IDataParameter[3] { password, mid, oldpassword };
 			return ExecuteNonQuery(commandText, parameters, ref _Error_ChangePW);
 		}
 
@@ -510,6 +512,8 @@ namespace VirtualMachine.DBControlClass
 
 			string commandText = "select SID,SDomain from IISSiteTable";
 			DataSet ds = GetData(commandText, null, ref _Error_ChangeAllSitesIp);
+			if (ds == null)
+				return result;
 			DataTable table = ds.Tables[0];
 			for (int count = 0; count < table.Rows.Count; count++)
 			{
@@ -609,7 +613,7 @@ namespace VirtualMachine.DBControlClass
 			IDataParameter pcount = GetDataParameter("@PCount", "25", ParameterDirection.Input, DbType.Int64);
 			IDataParameter[] parameters = new IDataParameter[1] { pcount };
 			DataSet ds = GetData(commandText, parameters, ref _Error_GetIISSite);
-			if (ds.Tables[0].Rows.Count > 0)
+			if (ds != null && ds.Tables[0].Rows.Count > 0)
 			{
 				return ds.Tables[0].Rows[0];
 			}
@@ -620,7 +624,7 @@ namespace VirtualMachine.DBControlClass
 		{
 			string commandText = "select * from AppPoolTable";
 			DataSet ds = GetData(commandText, null, ref _Error_GetIISSite);
-			if (ds.Tables.Count > 0)
+			if (ds != null && ds.Tables.Count > 0)
 			{
 				return ds;
 			}
@@ -647,7 +651,7 @@ namespace VirtualMachine.DBControlClass
 			IDataParameter appPoolID = GetDataParameter("@AppPoolID", ID, ParameterDirection.Input, DbType.Int64);
 			IDataParameter[] parameters = new IDataParameter[1] { appPoolID };
 			DataSet ds = GetData(commandText, parameters, ref _Error_GetIISSite);
-			if (ds.Tables[0].Rows.Count > 0)
+			if (ds != null && ds.Tables[0].Rows.Count > 0)
 			{
 				return ds.Tables[0].Rows[0];
 			}
@@ -710,7 +714,7 @@ namespace VirtualMachine.DBControlClass
 		{
 			_Error_GetDB = "";
 			string commandText = "select DataBaseTable.* , MName  from DataBaseTable left join ManagerTable on DataBaseTable.mid=ManagerTable.mid ORDER BY DataBaseTable.DBID DESC";
-			return GetData(commandText, null, ref _Error_CreateDB);
+			return GetData(commandText, null, ref _Error_GetDB);
 		}
 
 		public DataRow GetSingleDB(string DBID)
@@ -719,7 +723,10 @@ namespace VirtualMachine.DBControlClass
 			string commandText = "select * from DataBaseTable where DBID =?";
 			IDataParameter dbid = GetDataParameter("@DBID", DBID, ParameterDirection.Input, DbType.Int64);
 			IDataParameter[] parameters = new IDataParameter[1] { dbid };
-			return GetData(commandText, parameters, ref _Error_GetDB).Tables[0].Rows[0];
+			DataSet ds = GetData(commandText, parameters, ref _Error_GetDB);
+			if (ds == null || ds.Tables[0].Rows.Count == 0)
+				return null;
+			return ds.Tables[0].Rows[0];
 		}
 		public DataRow GetSingleDBByName(string dbName)
 		{
@@ -727,7 +734,10 @@ namespace VirtualMachine.DBControlClass
 			string commandText = "select * from DataBaseTable where DBName =?";
 			IDataParameter dbName_ = GetDataParameter("@DBName", dbName, ParameterDirection.Input, DbType.String);
 			IDataParameter[] parameters = new IDataParameter[1] { dbName_ };
-			return GetData(commandText, parameters, ref _Error_GetDB).Tables[0].Rows[0];
+			DataSet ds = GetData(commandText, parameters, ref _Error_GetDB);
+			if (ds == null || ds.Tables[0].Rows.Count == 0)
+				return null;
+			return ds.Tables[0].Rows[0];
 		}
 
 		public DataSet GetSingleDB(string DBID,string name)
@@ -945,9 +955,13 @@ namespace VirtualMachine.DBControlClass
 		{
 			_Error_CheckDoMain = "";
 			bool result = false;
-			string commandText = "Select COUNT(*) from IISSiteTable where SDomain like ? ";
-			IDataParameter SDomain = GetDataParameter("@Domain", "%" + domain + "%", ParameterDirection.Input, DbType.String);
-			IDataParameter[] parameters = new IDataParameter[1] { SDomain };
+			// A whole entry of the ;-separated list matches, not a part of a longer one.
+			string commandText = "Select COUNT(*) from IISSiteTable where SDomain = ? or SDomain like ? or SDomain like ? or SDomain like ? ";
+			IDataParameter SDomain = GetDataParameter("@Domain", domain, ParameterDirection.Input, DbType.String);
+			IDataParameter first = GetDataParameter("@First", domain + ";%", ParameterDirection.Input, DbType.String);
+			IDataParameter last = GetDataParameter("@Last", "%;" + domain, ParameterDirection.Input, DbType.String);
+			IDataParameter inner = GetDataParameter("@Inner", "%;" + domain + ";%", ParameterDirection.Input, DbType.String);
+			IDataParameter[] parameters = new IDataParameter[4] { SDomain, first, last, inner };
 			result = ExecuteScalar(commandText, parameters, ref _Error_CheckDoMain);
 			return result;
 		}
@@ -997,12 +1011,12 @@ namespace VirtualMachine.DBControlClass
 		public DataSet ClientDBLogin(string name, string password)
 		{
 			DataSet result = null;
-			_Error_ClientSiteLogin = "";
+			_Error_ClientDBLogin = "";
 			string commandText = "Select * from DataBaseTable where DBName = ? and DBPassword = ? ";
 			IDataParameter mname = GetDataParameter("@DBName", name, ParameterDirection.Input, DbType.String);
 			IDataParameter mpassword = GetDataParameter("@DBPassword", password, ParameterDirection.Input, DbType.String);
 			IDataParameter[] parameters = new IDataParameter[2] { mname, mpassword };
-			result = GetData(commandText, parameters, ref _Error_ClientSiteLogin);
+			result = GetData(commandText, parameters, ref _Error_ClientDBLogin);
 			if (result != null && result.Tables[0].Rows.Count > 0)
 			{
 				return result;

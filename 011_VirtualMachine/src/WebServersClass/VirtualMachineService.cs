@@ -63,10 +63,10 @@ namespace VirtualMachine.WebServersClass
 
         //修改信用户密码 
         [WebMethod(Description = "修改用户密码")]
-        public bool ChangePassword(string newpassword, string uid)
+        public bool ChangePassword(string newpassword, string oldpassword, string uid)
         {
             bool b_ChangePassword = false;
-            b_ChangePassword = dbFoc.ChangePassword(newpassword, uid);
+            b_ChangePassword = dbFoc.ChangePassword(newpassword, oldpassword, uid);
             string meg = "修改密码成功";
             if (!b_ChangePassword)
             {
@@ -240,6 +240,7 @@ namespace VirtualMachine.WebServersClass
             }
             else
             {
+                dbFoc.ChangeAppPoolCount(AppPoolRow["AppPoolID"].ToString(), (count - 1).ToString());
                 Return_Error_Message = "创建" + name + "站点失败.  错误信息: " + returnerror;
                 dbFoc.CreateLog("站点日志", MID, DateTime.Now.ToLocalTime().ToString(), Return_Error_Message);
                 return false;
@@ -251,11 +252,10 @@ namespace VirtualMachine.WebServersClass
             if (success)
                 success = dbFoc.CreateIISSite(MID, siteID, name, password, size, connects, domain, createDate, stopDate, script, banonymous, state, WebFilePath, remark, Sindexes, AppPoolRow["AppPoolID"].ToString());
             //如果创建站点失败，则进程池的计数 减 一
-            else
+            if (!success)
             {
-                //如果失败，重新获取数据库中的进程池计数，减一
-                int c = int.Parse(AppPoolRow["PCount"].ToString());
-                c = c - 1;
+                //如果失败，把增加后的进程池计数减一
+                int c = count - 1;
                 dbFoc.ChangeAppPoolCount(AppPoolRow["AppPoolID"].ToString(), c.ToString());
             }
 
@@ -338,6 +338,7 @@ namespace VirtualMachine.WebServersClass
             }
             else
             {
+                dbFoc.ChangeAppPoolCount(AppPoolRow["AppPoolID"].ToString(), (count - 1).ToString());
                 Return_Error_Message = "创建" + name + "站点失败.  错误信息: " + returnerror;
                 dbFoc.CreateLog("站点日志", MID, DateTime.Now.ToLocalTime().ToString(), Return_Error_Message);
                 return false;
@@ -349,11 +350,10 @@ namespace VirtualMachine.WebServersClass
             if (success)
                 success = dbFoc.CreateIISSite(MID, siteID, name, password, size, connects, domain, createDate, stopDate, script, banonymous, state, WebFilePath, remark, Sindexes, AppPoolRow["AppPoolID"].ToString());
             //如果创建站点失败，则进程池的计数 减 一
-            else
+            if (!success)
             {
-                //如果失败，重新获取数据库中的进程池计数，减一
-                int c = int.Parse(AppPoolRow["PCount"].ToString());
-                c = c - 1;
+                //如果失败，把增加后的进程池计数减一
+                int c = count - 1;
                 dbFoc.ChangeAppPoolCount(AppPoolRow["AppPoolID"].ToString(), c.ToString());
             }
 
@@ -743,9 +743,10 @@ namespace VirtualMachine.WebServersClass
             bool success = false;
 
             //改为允许使用Sa权限登入
-            string connstr = string.Format("server=.;database=" + dbName + @";" + "uid=Sa;pwd={0};", xmlDoc.GetSaPassword());
+            SqlConnectionStringBuilder connstr = new SqlConnectionStringBuilder(string.Format("server=.;database=master;" + "uid=Sa;pwd={0};", xmlDoc.GetSaPassword()));
+            connstr.InitialCatalog = dbName;
 
-            SqlConnection conn = new SqlConnection(connstr);
+            SqlConnection conn = new SqlConnection(connstr.ConnectionString);
             SqlCommand cmd = new SqlCommand("sp_adduser", conn);
             cmd.CommandType = CommandType.StoredProcedure;
             SqlParameter p1 = new SqlParameter("@loginame", dbName);
@@ -946,8 +947,9 @@ namespace VirtualMachine.WebServersClass
         {
             bool success = false;
             string dbusername = xmlDoc.GetSaPassword();
-            string connstr = string.Format("server=.;database=" + name + ";" + "uid=Sa;pwd={0};", dbusername);
-            SqlConnection conn = new SqlConnection(connstr);
+            SqlConnectionStringBuilder connstr = new SqlConnectionStringBuilder(string.Format("server=.;database=master;" + "uid=Sa;pwd={0};", dbusername));
+            connstr.InitialCatalog = name;
+            SqlConnection conn = new SqlConnection(connstr.ConnectionString);
 
             string tempstr = "select   count(*)   from   sysusers   where   name=@name";
             SqlCommand cmd = new SqlCommand(tempstr, conn);
@@ -1025,8 +1027,9 @@ namespace VirtualMachine.WebServersClass
             //如果没有这个用户则返回
             //否则进行数据库操作
             string dbusername = xmlDoc.GetSaPassword();
-            string connstr = string.Format("server=.;database=" + name + ";" + "uid=Sa;pwd={0};", dbusername);
-            SqlConnection conn = new SqlConnection(connstr);
+            SqlConnectionStringBuilder connstr = new SqlConnectionStringBuilder(string.Format("server=.;database=master;" + "uid=Sa;pwd={0};", dbusername));
+            connstr.InitialCatalog = name;
+            SqlConnection conn = new SqlConnection(connstr.ConnectionString);
 
             SqlCommand cmd = new SqlCommand("sp_dropuser", conn);
             cmd.CommandType = CommandType.StoredProcedure;
@@ -1638,7 +1641,8 @@ namespace VirtualMachine.WebServersClass
         {
             bool bSuccess = false;
             bSuccess = RemoteService.DeleteAppPopl(AppPoolName);
-            bSuccess = dbFoc.DeleteAppPool(AppPoolID);
+            if (bSuccess)
+                bSuccess = dbFoc.DeleteAppPool(AppPoolID);
             dbFoc.CreateLog("站点日志", uid, DateTime.Now.ToLongDateString(), "删除应用程序池" + AppPoolName);
             return bSuccess;
         }
@@ -1865,7 +1869,8 @@ namespace VirtualMachine.WebServersClass
             {
                 success = RemoteService.StartServU();
             }
-            success = xmlDoc.SetFtpState(state);
+            if (success)
+                success = xmlDoc.SetFtpState(state);
             return success;
         }
 
@@ -1901,7 +1906,9 @@ namespace VirtualMachine.WebServersClass
         [WebMethod(Description = "获取Sa用户密码")]
         public string GetSaPassword()
         {
-            return xmlDoc.GetSaPassword();
+            // Callers only learn whether a password is set: none stays as it is, a set one is masked.
+            string password = xmlDoc.GetSaPassword();
+            return string.IsNullOrEmpty(password) ? password : "******";
         }
         //设置系统属性
         [WebMethod(Description = "设置Sa用户密码")]
@@ -2014,7 +2021,9 @@ drop   procedure   [dbo].[p_killspid]
         [WebMethod(Description = "获取Root用户密码")]
         public string GetRootPassword()
         {
-            return xmlDoc.GetRootPassword();
+            // Callers only learn whether a password is set: none stays as it is, a set one is masked.
+            string password = xmlDoc.GetRootPassword();
+            return string.IsNullOrEmpty(password) ? password : "******";
         }
         [WebMethod(Description = "设置Root用户密码")]
         public bool SetRootPasword(string password, string uid)
