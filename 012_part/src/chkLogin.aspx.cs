@@ -12,9 +12,9 @@ public partial class client_chkLogin : System.Web.UI.Page
     private WebReference.VirtualMachineService vmService = new WebReference.VirtualMachineService();
     protected void Page_Load(object sender, EventArgs e)
     {
-        string loginname = Convert.ToString(Request.Form["loginname"]);
-        string password = Convert.ToString(Request.Form["password"]);
-        string h_type = Convert.ToString(Request.Form["h_type"]);
+        string loginname = Request.Form["loginname"] ?? "";
+        string password = Request.Form["password"] ?? "";
+        string h_type = Request.Form["h_type"] ?? "";
         if (loginname == "" || password == "" || h_type == "")
         {
             Response.Write("<script language='javascript'>history.go(-1)</script>");
