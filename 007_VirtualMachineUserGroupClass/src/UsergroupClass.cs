@@ -348,12 +348,12 @@ namespace VirtualMachine.UserGroupClass
 			process.Start();
 			// This waits for net.exe to finish; a non-zero exit code is a failure.
 			process.WaitForExit();
-			if (process.ExitCode != 0)
+			int exitCode = process.ExitCode;
+			process.Close();
+			if (exitCode != 0)
 			{
-				process.Close();
 				throw new Exception("组创建失败");
 			}
-			process.Close();
 		}
 		// 删除组
 		public static void DeleteWinGroupByDos(string groupName)

@@ -155,12 +155,10 @@ namespace VirtualMachine.UserClass
             m_Process.StartInfo.CreateNoWindow = true;
             m_Process.Start();
             m_Process.WaitForExit();
-            if (m_Process.ExitCode != 0)
-            {
-                m_Process.Close();
-                throw new Exception("用户创建失败");
-            }
+            int exitCode = m_Process.ExitCode;
             m_Process.Close();
+            if (exitCode != 0)
+                throw new Exception("用户创建失败");
 
             // net.exe cannot turn off password expiry, so the new account is looked up through WMI
             // afterwards. Names are compared case-insensitively, and only the first match is

@@ -2,7 +2,8 @@
  * ("netapi32.dll") and libNetapi32.so ("Netapi32.dll") for UserClass (013) and UserGroupClass (007).
  * Only NetUserAdd (level 1), NetUserEnum (0), NetUserDel, NetUserChangePassword,
  * NetLocalGroupAdd (0, 1), NetLocalGroupEnum (0, 1), NetLocalGroupDel, NetLocalGroupAddMembers (3),
- * NetLocalGroupSetInfo (0: rename) and NetApiBufferFree. Strings are UTF-16 (LPWStr), structs as on Windows x64.
+ * NetLocalGroupSetInfo (0: rename) and NetApiBufferFree. Strings are UTF-16 (LPWStr), structs as
+ * on Windows x64.
  * Store: $VM_ACCOUNTS_DIR/accounts.txt (else ./accounts/accounts.txt), UTF-8, one account a line,
  * fields split by tabs:
  *   U <name> <password> <flags> <comment>
@@ -26,7 +27,8 @@ typedef struct { wc *name, *password; int password_age, priv; wc *home_dir, *com
 typedef struct { wc *name, *comment; } LOCALGROUP_INFO_1;
 
 enum {
-	OK = 0, ERROR_ACCESS_DENIED = 5, ERROR_INVALID_PASSWORD = 86, ERROR_INVALID_PARAMETER = 87, ERROR_INVALID_LEVEL = 124,
+	OK = 0, ERROR_ACCESS_DENIED = 5, ERROR_INVALID_PASSWORD = 86, ERROR_INVALID_PARAMETER = 87,
+	ERROR_INVALID_LEVEL = 124,
 	ERROR_MEMBER_IN_ALIAS = 1378, ERROR_ALIAS_EXISTS = 1379, ERROR_NO_SUCH_MEMBER = 1387,
 	NERR_GroupNotFound = 2220, NERR_UserNotFound = 2221, NERR_GroupExists = 2223, NERR_UserExists = 2224
 };

@@ -743,7 +743,7 @@ namespace VirtualMachine.WebServersClass
             bool success = false;
 
             //改为允许使用Sa权限登入
-            SqlConnectionStringBuilder connstr = new SqlConnectionStringBuilder(string.Format("server=.;database=master;" + "uid=Sa;pwd={0};", xmlDoc.GetSaPassword()));
+            SqlConnectionStringBuilder connstr = new SqlConnectionStringBuilder(string.Format("server=.;" + "uid=Sa;pwd={0};", xmlDoc.GetSaPassword()));
             connstr.InitialCatalog = dbName;
 
             SqlConnection conn = new SqlConnection(connstr.ConnectionString);
@@ -947,7 +947,7 @@ namespace VirtualMachine.WebServersClass
         {
             bool success = false;
             string dbusername = xmlDoc.GetSaPassword();
-            SqlConnectionStringBuilder connstr = new SqlConnectionStringBuilder(string.Format("server=.;database=master;" + "uid=Sa;pwd={0};", dbusername));
+            SqlConnectionStringBuilder connstr = new SqlConnectionStringBuilder(string.Format("server=.;" + "uid=Sa;pwd={0};", dbusername));
             connstr.InitialCatalog = name;
             SqlConnection conn = new SqlConnection(connstr.ConnectionString);
 
@@ -1027,7 +1027,7 @@ namespace VirtualMachine.WebServersClass
             //如果没有这个用户则返回
             //否则进行数据库操作
             string dbusername = xmlDoc.GetSaPassword();
-            SqlConnectionStringBuilder connstr = new SqlConnectionStringBuilder(string.Format("server=.;database=master;" + "uid=Sa;pwd={0};", dbusername));
+            SqlConnectionStringBuilder connstr = new SqlConnectionStringBuilder(string.Format("server=.;" + "uid=Sa;pwd={0};", dbusername));
             connstr.InitialCatalog = name;
             SqlConnection conn = new SqlConnection(connstr.ConnectionString);
 
