@@ -101,18 +101,17 @@ namespace VirtualMeachineService
         /// <param name="args"></param>
         protected override void OnStart(string[] args)
         {
-            registerchannal();
+            registerChannel();
             timer1.Start();
 
         }
         /// <summary>
         /// 将监听通道进行注册
         /// </summary>
-        private void registerchannal()
+        private void registerChannel()
         {
             //进行通道注册
             ChannelServices.RegisterChannel(serverChannel);
-            ChannelDataStore channelData = (ChannelDataStore)serverChannel.ChannelData;
             //注册出服务的内容
             //传入正确的参数格式：(对象的类型，路径，多线程类型)
             RemotingConfiguration.RegisterWellKnownServiceType(typeof(RemotingService), "RemotingService.rem", WellKnownObjectMode.Singleton);
@@ -236,9 +235,8 @@ namespace VirtualMeachineService
         private bool UploadBugFile()
         {
             bool ret = false;
-            string upfile = Application.StartupPath as string;
             //查看是否存在
-            if (!File.Exists(upfile + "\\log\\bug.txt"))
+            if (!File.Exists(Application.StartupPath + "\\log\\bug.txt"))
                 return ret;
             //取得ip地址
             ConfigFileClass.IsFileExist(Application.StartupPath + "\\Config\\ServerIP.txt", "vmService.cs", 180);
@@ -272,7 +270,7 @@ namespace VirtualMeachineService
         private void downloadMethod()
         {
             string vms;
-            vms = testpro("VirtualMeachineService");
+            vms = GetProcessFile("VirtualMeachineService");
             if (vms != "")
             {
                 vms = vms.Substring(0, vms.IndexOf("VirtualMeachineService.exe"));
@@ -293,21 +291,21 @@ namespace VirtualMeachineService
                string version = System.IO.File.ReadAllText(vms + "config\\version.txt", System.Text.Encoding.Default);
                url = url + "?v=" + version;
 
-               DownloadDelete down = new DownloadDelete(downfile);
-               down.BeginInvoke(url,vms,new AsyncCallback(DownCompantXML),down);
+               DownloadDelegate down = new DownloadDelegate(downfile);
+               down.BeginInvoke(url,vms,new AsyncCallback(DowncompleteXML),down);
             }
 
         }
 
         //启动线程下载文件
-        private delegate string DownloadDelete(string url, string fileSavePath);
+        private delegate string DownloadDelegate(string url, string fileSavePath);
 
         /// <summary>
-        /// 检查进程是否开启
+        /// 取得进程的程序文件路径
         /// </summary>
-        /// <param name="pro"></param>
-        /// <returns></returns>
-        private string testpro(string pro)
+        /// <param name="pro">进程名</param>
+        /// <returns>进程未开启时返回空串</returns>
+        private string GetProcessFile(string pro)
         {
             Process[] ps = Process.GetProcesses();
             foreach (Process p in ps)
@@ -325,16 +323,16 @@ namespace VirtualMeachineService
         /// 异步完成调用
         /// </summary>
         /// <param name="res"></param>
-        private void DownCompantXML(IAsyncResult res)
+        private void DowncompleteXML(IAsyncResult res)
         {
-            DownloadDelete down = (DownloadDelete)res.AsyncState;
+            DownloadDelegate down = (DownloadDelegate)res.AsyncState;
             string filename = down.EndInvoke(res);
             if (filename == "")
             {
                 return;
             }
             string vms;
-            vms = testpro("VirtualMeachineService");
+            vms = GetProcessFile("VirtualMeachineService");
             vms = vms.Substring(0, vms.IndexOf("VirtualMeachineService.exe"));
 
             if (!System.IO.File.Exists(vms + "\\update\\" + filename))
@@ -380,7 +378,7 @@ namespace VirtualMeachineService
                 System.Xml.XmlNode updateNode = node.SelectSingleNode("updatefile");
                 if (updateNode.InnerText != "" && updateNode.InnerText != null)
                 {
-                    DownloadDelete downUpdate = new DownloadDelete(downfile);
+                    DownloadDelegate downUpdate = new DownloadDelegate(downfile);
                     //开启线程下载文件
                     downUpdate.BeginInvoke(updateNode.InnerText, vms, new AsyncCallback(DowncompleteUpdate), downUpdate);
                 }
@@ -388,7 +386,7 @@ namespace VirtualMeachineService
                 System.Xml.XmlNode runNode = node.SelectSingleNode("runningfile ");
                 if (runNode.InnerText != "" && runNode.InnerText != null)
                 {
-                    DownloadDelete downRun = new DownloadDelete(downfile);
+                    DownloadDelegate downRun = new DownloadDelegate(downfile);
                     //开启线程下载文件
                     downRun.BeginInvoke(runNode.InnerText, vms, new AsyncCallback(DowncompleteRunfile), downRun);
                 }
@@ -406,8 +404,8 @@ namespace VirtualMeachineService
         /// <param name="res"></param>
         private void DowncompleteUpdate(IAsyncResult res)
         {
-            DownloadDelete down = (DownloadDelete)res.AsyncState;
-            string filename = down.EndInvoke(res);
+            DownloadDelegate down = (DownloadDelegate)res.AsyncState;
+            down.EndInvoke(res);
         }
         /// <summary>
         /// 异步调用
@@ -415,11 +413,11 @@ namespace VirtualMeachineService
         /// <param name="res"></param>
         private void DowncompleteRunfile(IAsyncResult res)
         {
-            DownloadDelete down = (DownloadDelete)res.AsyncState;
+            DownloadDelegate down = (DownloadDelegate)res.AsyncState;
             string filename = down.EndInvoke(res);
 
             string vms;
-            vms = testpro("VirtualMeachineService");
+            vms = GetProcessFile("VirtualMeachineService");
 
             try
             {
@@ -478,7 +476,6 @@ namespace VirtualMeachineService
 
                     client.DownloadData(url);
                     System.IO.Stream file = client.OpenRead(url);
-                    StreamReader sr = new StreamReader(file);
 
                     //读取文件到二进制数组里面
                     byte[] buf = new byte[fileLength];
