@@ -32,13 +32,13 @@ namespace VirtualMachine.IIsControlClass
             }
         }
 
-        private string _error_CreateAppPoll = "";
+        private string _error_CreateAppPool = "";
 
-        public string Error_CreateApppool
+        public string Error_CreateAppPool
         {
             get
             {
-                return _error_CreateAppPoll;
+                return _error_CreateAppPool;
             }
         }
 
@@ -115,9 +115,9 @@ namespace VirtualMachine.IIsControlClass
         /// IIS配置还原
         /// </summary>
         /// <param name="fileName">文件名</param>
-        /// <param name="vertion">版本号</param>
+        /// <param name="version">版本号</param>
         /// <returns>true:成功;false:失败</returns>
-        public bool IISRestore(string fileName, uint vertion)
+        public bool IISRestore(string fileName, uint version)
         {
             _error_IISRestoreMessage = "";
             bool flag = false;
@@ -126,7 +126,7 @@ namespace VirtualMachine.IIsControlClass
                 _error_IISRestoreMessage = "用户名为空";
                 return flag;
             }
-            if (vertion < 0)
+            if (version < 0)
             {
                 _error_IISRestoreMessage = "版本有问题";
                 return flag;
@@ -135,7 +135,7 @@ namespace VirtualMachine.IIsControlClass
             {
                 // The version is passed through unchanged; this method only rejects a null or
                 // empty file name before calling the restore.
-                IISManager.RestoreIISConfig(fileName, vertion);
+                IISManager.RestoreIISConfig(fileName, version);
                 flag = true;
                 return flag;
             }
@@ -157,23 +157,23 @@ namespace VirtualMachine.IIsControlClass
         {
             bool flag=false;
             // Reset first so a success leaves no error text behind.
-            _error_CreateAppPoll = "";
+            _error_CreateAppPool = "";
             if (poolname == ""||poolname==null)
             {
-                _error_CreateAppPoll = "应用程序池为空";
+                _error_CreateAppPool = "应用程序池为空";
                 return false;
             }
             try
             {
-                // Any exception from creating the pool ends up as false plus the text in
-                // Error_CreateApppool.
+                // IISManager.CreateAppPool swallows its own errors, so a non-empty name always
+                // gives true.
                 IISManager.CreateAppPool(poolname);
                 flag = true;
                 return flag;
             }
             catch (Exception e)
             {
-                _error_CreateAppPoll = e.Message;
+                _error_CreateAppPool = e.Message;
             }
             return flag;
         }
@@ -184,7 +184,7 @@ namespace VirtualMachine.IIsControlClass
         /// </summary>
         /// <param name="poolname">应用程序池名</param>
         /// <returns>true:成功;false:失败</returns>
-        public bool DeleteAppPoll(string poolname)
+        public bool DeleteAppPool(string poolname)
         {
             bool flag = false;
             _error_DeleteAppPool = "";
@@ -195,8 +195,8 @@ namespace VirtualMachine.IIsControlClass
             }
             try
             {
-                // Any exception from deleting the pool ends up as false plus the text in
-                // Error_DeleteAppPool.
+                // IISManager.DeleteAppPool swallows its own errors, so a non-empty name always
+                // gives true.
                 IISManager.DeleteAppPool(poolname);
                 flag = true;
                 return flag;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.DirectoryServices;
-using System.Text.RegularExpressions;
 
 namespace VirtualMachine.IIsControlClass
 {
@@ -11,7 +10,7 @@ namespace VirtualMachine.IIsControlClass
 
         /// <summary>
         /// Each CRLF-separated entry reads extension, handler DLL, flags, and allowed verbs.
-        /// CreateWebSite and ChanageWebSite split it on CRLF only.
+        /// CreateWebSite and ChangeWebSite split it on CRLF only.
         /// </summary>
         public const string SCRIPT_MAPS = ".asp,C:\\WINDOWS\\system32\\inetsrv\\asp.dll,5,GET,HEAD,POST,TRACE\r\n.cer,C:\\WINDOWS\\system32\\inetsrv\\asp.dll,5,GET,HEAD,POST,TRACE\r\n.cdx,C:\\WINDOWS\\system32\\inetsrv\\asp.dll,5,GET,HEAD,POST,TRACE\r\n.asa,C:\\WINDOWS\\system32\\inetsrv\\asp.dll,5,GET,HEAD,POST,TRACE\r\n.idc,C:\\WINDOWS\\system32\\inetsrv\\httpodbc.dll,5,GET,POST\r\n.shtm,C:\\WINDOWS\\system32\\inetsrv\\ssinc.dll,5,GET,POST\r\n.shtml,C:\\WINDOWS\\system32\\inetsrv\\ssinc.dll,5,GET,POST\r\n.stm,C:\\WINDOWS\\system32\\inetsrv\\ssinc.dll,5,GET,POST\r\n.asax,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.ascx,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.ashx,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,1,GET,HEAD,POST,DEBUG\r\n.asmx,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,1,GET,HEAD,POST,DEBUG\r\n.aspx,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,1,GET,HEAD,POST,DEBUG\r\n.axd,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,1,GET,HEAD,POST,DEBUG\r\n.vsdisco,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,1,GET,HEAD,POST,DEBUG\r\n.rem,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,1,GET,HEAD,POST,DEBUG\r\n.soap,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,1,GET,HEAD,POST,DEBUG\r\n.config,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.cs,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.csproj,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.vb,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.vbproj,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.webinfo,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.licx,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.resx,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.resources,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.master,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.skin,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.compiled,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.browser,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.mdb,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.jsl,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.vjsproj,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.sitemap,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.msgx,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,1,GET,HEAD,POST,DEBUG\r\n.ad,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.dd,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.ldd,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.sd,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.cd,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.adprototype,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.lddprototype,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.sdm,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.sdmDocument,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.ldb,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.mdf,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.ldf,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.java,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.exclude,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.refresh,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,5,GET,HEAD,POST,DEBUG\r\n.svc,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,1,GET,HEAD,POST,DEBUG\r\n.xoml,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,1,GET,HEAD,POST,DEBUG\r\n.rules,C:\\WINDOWS\\Microsoft.NET\\Framework\\v2.0.50727\\aspnet_isapi.dll,1,GET,HEAD,POST,DEBUG";
 
@@ -21,9 +20,8 @@ namespace VirtualMachine.IIsControlClass
         /// <param name="ws">WebSite类实例，其中包含了站点的各种属性</param>
         public static void CreateWebSite(WebSite ws)
         {
-            int SiteID = -1;
             DirectoryEntry root = new DirectoryEntry("IIS://localhost/W3SVC");
-            SiteID=GetNextAvailableSiteID();
+            int SiteID=GetNextAvailableSiteID();
             ws.SiteID = SiteID.ToString ();
             DirectoryEntry newsite = (DirectoryEntry)root.Invoke("Create", "IIsWebServer", SiteID);
             newsite.Invoke("Put", "ServerComment", ws.ServerComment);
@@ -119,7 +117,7 @@ namespace VirtualMachine.IIsControlClass
         /// 更新WEB站点的信息,包括IP,域名,PortNumber,应用程序池ID占库存
         /// </summary>
         /// <param name="ws">WebSite类实例，其中包含了站点的各种属性</param>
-        public static void ChanageWebSite(WebSite ws)
+        public static void ChangeWebSite(WebSite ws)
         {
             DirectoryEntry root = new DirectoryEntry("IIS://localhost/w3svc");
 
@@ -271,9 +269,9 @@ namespace VirtualMachine.IIsControlClass
         /// </summary>
         /// <param name="domain"></param>
         /// <returns></returns>
-        public static bool IsDomainExit(string domain)
+        public static bool IsDomainExist(string domain)
         {
-            string siteComment;
+            string siteBinding;
             string oPath = "IIS://localhost/w3svc";
             DirectoryEntry root = new DirectoryEntry(oPath);
             foreach (DirectoryEntry subdir in root.Children)
@@ -285,9 +283,9 @@ namespace VirtualMachine.IIsControlClass
                     // binding counts only when it equals the domain argument as a whole.
                     foreach (object binding in bindings as object[] ?? new object[] { bindings })
                     {
-                        siteComment = binding == null ? null : binding.ToString().Replace(':', ',');
+                        siteBinding = binding == null ? null : binding.ToString().Replace(':', ',');
 
-                        if (siteComment == domain)
+                        if (siteBinding == domain)
                         {
                             return true;
                         }
@@ -567,7 +565,7 @@ namespace VirtualMachine.IIsControlClass
         /// <param name="ws"></param>
         /// <param name="nothing"></param>
         /// <returns></returns>
-        public static bool ChanageWebSite(WebSite ws, object nothing)
+        public static bool ChangeWebSite(WebSite ws, object nothing)
         {
                         // The site is addressed by ws.SiteID instead of by searching for
                         // ServerComment, so SiteID must hold an existing numeric ID. The "nothing"
@@ -641,8 +639,7 @@ namespace VirtualMachine.IIsControlClass
             string Path = string.Format("IIS://localhost/w3svc/{0}", siteNum);
             DirectoryEntry Website = new DirectoryEntry(Path);
             // ServerState is returned as the raw number stored in the metabase.
-            int state = Convert.ToInt32(Website.Properties["ServerState"].Value);
-            return state;
+            return Convert.ToInt32(Website.Properties["ServerState"].Value);
         }
 
         public class WebSite
@@ -661,8 +658,8 @@ namespace VirtualMachine.IIsControlClass
             }
             public string Scripts
             {
-                get { return _scriptes; }
-                set { _scriptes = value; }
+                get { return _scripts; }
+                set { _scripts = value; }
             }
             public string DefaultDoc
             {
@@ -783,7 +780,7 @@ namespace VirtualMachine.IIsControlClass
             /// </summary>
             private string _DefaultDoc = "index.aspx,Default.aspx,Default.htm,Default.asp,index.htm,iisstart.htm";//默认文档
             private AccessFlagsType _AccessFlags = AccessFlagsType.AccessRead | AccessFlagsType.AccessScript;
-            private string _scriptes = SCRIPT_MAPS;
+            private string _scripts = SCRIPT_MAPS;
         }
 
 

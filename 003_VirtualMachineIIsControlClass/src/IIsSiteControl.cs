@@ -62,7 +62,7 @@ namespace VirtualMachine.IIsControlClass
         /// <summary>
         /// 创建站点（包含账号与密码）
         /// </summary>
-        public bool CreateState(string name, string password, int port, int connections, List<string> IPs, List<string> doMain, string filePath, string defdoc, string appPoolName, StringBuilder storeScript)
+        public bool CreateState(string name, string password, int port, int connections, List<string> IPs, List<string> domains, string filePath, string defdoc, string appPoolName, StringBuilder storeScript)
         {
             bool bRlt = false;
             _error_CreateStateMessage = "";
@@ -77,15 +77,14 @@ namespace VirtualMachine.IIsControlClass
                 _error_CreateStateMessage = "密码为空";
                 return bRlt;
             }
-            if (null == doMain || doMain.Count == 0)
+            if (null == domains || domains.Count == 0)
             {
                 _error_CreateStateMessage = "绑定域名为空";
                 return bRlt;
             }
             //判断站点是否已经存在
 
-            bool bIsEixt = IISManager.IsExists(name);
-            if (bIsEixt)
+            if (IISManager.IsExists(name))
             {
                 _error_CreateStateMessage = "该站点已经存在";
                 return bRlt;
@@ -97,7 +96,7 @@ namespace VirtualMachine.IIsControlClass
             // A negative connection count wraps to a large unsigned value.
             web.MaxConnections = (uint)connections;
             web.IP = IPs;
-            web.Domains = doMain;
+            web.Domains = domains;
             web.DefaultDoc = defdoc;
             // The site name doubles as the anonymous user account name.
             web.AnonymousUserName = name;
@@ -118,7 +117,7 @@ namespace VirtualMachine.IIsControlClass
         /// whatever CreateWebSite writes, and exceptions from CreateWebSite propagate to the
         /// caller.
         /// </summary>
-        public bool CreateSite(string name, string password, int port, int connections, List<string> IPs, List<string> doMain, string filePath, string defdoc, string appPoolName, StringBuilder storeScript, ref string siteID)
+        public bool CreateSite(string name, string password, int port, int connections, List<string> IPs, List<string> domains, string filePath, string defdoc, string appPoolName, StringBuilder storeScript, ref string siteID)
         {
             //创建WebSite对象
             IISManager.WebSite web = new IISManager.WebSite();
@@ -126,7 +125,7 @@ namespace VirtualMachine.IIsControlClass
             web.Port = port;
             web.MaxConnections = (uint)connections;
             web.IP = IPs;
-            web.Domains = doMain;
+            web.Domains = domains;
             web.DefaultDoc = defdoc;
             web.AnonymousUserName = name;
             web.AnonymousUserPass = password;
@@ -154,8 +153,7 @@ namespace VirtualMachine.IIsControlClass
                 return bRlt;
             }
             //判断站点是否已经存在
-            bool bIsEixt = IISManager.IsExists(name);
-            if (!bIsEixt)
+            if (!IISManager.IsExists(name))
             {
                 _error_StartStateMessage = "站点不存在";
                 return bRlt;
@@ -181,8 +179,7 @@ namespace VirtualMachine.IIsControlClass
             }
 
             //判断站点是否已经存在
-            bool bIsEixt = IISManager.IsExists(name);
-            if (!bIsEixt)
+            if (!IISManager.IsExists(name))
             {
                 _error_StopStateMessage = "站点不存在";
                 return bRlt;
@@ -210,8 +207,7 @@ namespace VirtualMachine.IIsControlClass
             }
 
             //判断站点是否已经存在
-            bool bIsEixt = IISManager.IsExists(name);
-            if (!bIsEixt)
+            if (!IISManager.IsExists(name))
             {
                 _error_DeleteStateMessage = "站点不存在";
                 return bRlt;
@@ -233,9 +229,9 @@ namespace VirtualMachine.IIsControlClass
         }
         #endregion
 
-        public bool IsDomainExit(string domain)
+        public bool IsDomainExist(string domain)
         {
-            return IISManager.IsDomainExit(domain);
+            return IISManager.IsDomainExist(domain);
         }
         #region - 根据站点名称获取对应的站点ID
         /// <summary>
@@ -255,8 +251,7 @@ namespace VirtualMachine.IIsControlClass
             }
 
             //判断站点是否已经存在
-            bool bIsEixt = IISManager.IsExists(name);
-            if (!bIsEixt)
+            if (!IISManager.IsExists(name))
             {
                 _error_GetSiteIDMessage = "站点不存在";
                 return "0";
@@ -273,11 +268,11 @@ namespace VirtualMachine.IIsControlClass
         #endregion
         #region - 修改站点信息
         /// <summary>
-        /// Only the name is checked here: there is no existence check, and a null storeScrip throws
-        /// before ChanageWebSite runs. Port, path and app pool are not set, so they keep whatever
+        /// Only the name is checked here: there is no existence check, and a null storeScript throws
+        /// before ChangeWebSite runs. Port, path and app pool are not set, so they keep whatever
         /// defaults the new WebSite object has.
         /// </summary>
-        public bool ChangeSiteID(string name, string password, string connects, List<string> ips, List<string> domains, string Sindex, StringBuilder storeScrip)
+        public bool ChangeSite(string name, string password, string connects, List<string> ips, List<string> domains, string Sindex, StringBuilder storeScript)
         {
             _error_ChangeSiteMessage = "";
             bool bRlt = false;
@@ -297,8 +292,8 @@ namespace VirtualMachine.IIsControlClass
             web.IP = ips;
             web.Domains = domains;
             web.DefaultDoc = Sindex;
-            web.Scripts = storeScrip.ToString();
-            IISManager.ChanageWebSite(web);
+            web.Scripts = storeScript.ToString();
+            IISManager.ChangeWebSite(web);
             return true;
         }
         #endregion

@@ -192,7 +192,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns>返回true表示域名已经存在，不能再创建</returns>
         public bool IsDomainExist(string domain)
         {
-            return iisSiteControl.IsDomainExit(domain);
+            return iisSiteControl.IsDomainExist(domain);
         }
 
         /// <summary>
@@ -422,7 +422,7 @@ namespace VirtualMachine.RemotingControlClass
             List<string> IPS = new List<string>();
             GetDomainAndIP(domains, IPS, domain);
 
-            bState = iisSiteControl.ChangeSiteID(name, password, connects, IPS, domains, Sindex, SetScripts(script, theScripts));
+            bState = iisSiteControl.ChangeSite(name, password, connects, IPS, domains, Sindex, SetScripts(script, theScripts));
             if (!bState)
             {
                 ErrorMessage = iisSiteControl.Error_ChangeSiteMessage;
@@ -667,7 +667,7 @@ namespace VirtualMachine.RemotingControlClass
             bool bState = false;
             foreach (string p in pools)
             {
-                bState = iisControl.DeleteAppPoll(p);
+                bState = iisControl.DeleteAppPool(p);
                 if (!bState)
                 {
                     return bState;

@@ -1,5 +1,5 @@
 // Stand-in for System.DirectoryServices on "IIS://localhost/..." paths (the IIS metabase), with only
-// the members that IIsControlClass (003) and StupClass (006) use. The metabase is one XML file: the
+// the members that IIsControlClass and StupClass use. The metabase is one XML file: the
 // VM_METABASE environment variable, else metabase.xml in the working folder, made with a small
 // default tree when missing. A key is <key n="NAME">, a property <p n="NAME"> holding one <string>,
 // <int> or <bool> element per value; KeyType is the schema class. Key and property names match
