@@ -9,7 +9,7 @@ namespace VirtualMachine.ServUControlClass
     {
         private string _error_CreateUserMessage = "";
         private string _error_DeleteUserMessage = "";
-        private string _error_ChangerPassword = "";
+        private string _error_ChangePassword = "";
         private string _error_ChangeSpaceSize = "";
         private string _error_StartUser = "";
         private string _error_StopUser = "";
@@ -57,7 +57,7 @@ namespace VirtualMachine.ServUControlClass
         /// </summary>
         public string Error_ChangePassword
         {
-            get { return _error_ChangerPassword; }
+            get { return _error_ChangePassword; }
         }
         /// <summary>
         /// 转换用户空间大小错误信息
@@ -119,15 +119,13 @@ namespace VirtualMachine.ServUControlClass
         }
         public bool CreateUser(string name, string passWord, string homeDir, int spaceSize,bool bSave)
         {
-            bSave = false;
             ServUManager.ServUser user = new ServUManager.ServUser();
             user.UserName = name;
             user.SetPasswordMD5(passWord);
             user.HomeDir = homeDir;
             user.SetSpaceSizeMB(spaceSize);
 
-            bool bo = ServUManager.CreateUser(user, _servUPath);
-            return bo;
+            return ServUManager.CreateUser(user, _servUPath);
         }
         /// <summary>
         /// 转换用户密码
@@ -138,20 +136,20 @@ namespace VirtualMachine.ServUControlClass
         public bool ChangePassWord(string name, string newPW)
         {
             bool returnValue = false;
-            _error_ChangerPassword = "";
+            _error_ChangePassword = "";
             if (name == null || name == "")
             {
-                _error_ChangerPassword = "用户名为空";
+                _error_ChangePassword = "用户名为空";
                 return returnValue;
             }
             if (newPW == null || newPW == "")
             {
-                _error_ChangerPassword = "密码为空";
+                _error_ChangePassword = "密码为空";
                 return returnValue;
             }                            
             if (!ServUManager.IsExists(name, _servUPath))
             {
-                _error_ChangerPassword = "用户不存在";
+                _error_ChangePassword = "用户不存在";
                 return returnValue;
             }
             ServUManager.ChangePassword(name, _servUPath, newPW);
@@ -183,7 +181,7 @@ namespace VirtualMachine.ServUControlClass
                 _error_ChangeSpaceSize = "用户不存在";
                 return returnValue;
             }
-            ServUManager.ChangeSpaceSZ(name, _servUPath, size);
+            ServUManager.ChangeSpaceSize(name, _servUPath, size);
             returnValue = true;
             return returnValue;
         }
@@ -248,8 +246,7 @@ namespace VirtualMachine.ServUControlClass
                 _error_DeleteUserMessage = "用户不存在";
                 return result;
             }
-            result = ServUManager.DeleteUser(name, _servUPath);
-            return result;
+            return ServUManager.DeleteUser(name, _servUPath);
         }
         /// <summary>
         /// 删除用户
@@ -259,10 +256,7 @@ namespace VirtualMachine.ServUControlClass
         public bool DeleteUser(string name,bool bSave)
         {
 
-            bSave = false;
-            bool result = false;
-            result = ServUManager.DeleteUser(name, _servUPath);
-            return result;
+            return ServUManager.DeleteUser(name, _servUPath);
         }
         /// <summary>
         /// 启动Serv_U 程序中均以静默方式启动，启动时会出现控制台窗口，启动完成后自动消失。

@@ -44,7 +44,7 @@ namespace VirtualMachine.ServUControlClass
             public string IniReadValue(string Section, string Key)
             {
                 System.Text.StringBuilder temp = new System.Text.StringBuilder(255);
-                int i = GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
+                GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
                 return temp.ToString();
             }
 
@@ -131,9 +131,9 @@ namespace VirtualMachine.ServUControlClass
             }
         }
         /// <summary>
-        /// 读取某个域名的密码
+        /// 读取某个用户的密码
         /// </summary>
-        /// <param name="userName">域名</param>
+        /// <param name="userName">用户名</param>
         /// <param name="servUPath">路径</param>
         /// <returns></returns>
         public static string ReadPassword(string userName, string servUPath)
@@ -153,14 +153,13 @@ namespace VirtualMachine.ServUControlClass
         public static void ChangePassword(string name, string sysPath, string newPWD)
         {
 
-            string servUPath = sysPath + "\\ServUDaemon.ini";
-            IniFile a = new IniFile(servUPath);
+            string servUFile = sysPath + "\\ServUDaemon.ini";
+            IniFile a = new IniFile(servUFile);
 
             string key = "USER={0}|1";
             key = string.Format(key, name);
             ServUser s = new ServUser();
             s.SetPasswordMD5(newPWD);
-            newPWD = s.Password;
             a.IniWriteValue("GLOBAL", "ReloadSettings", "True");
             a.IniWriteValue(key, "Password", s.Password);
         }
@@ -168,12 +167,12 @@ namespace VirtualMachine.ServUControlClass
         /// 更改用户空间大小
         /// </summary>
         /// <param name="name">用户名</param>
-        /// <param name="filePath">Serv-U很目录绝对路径（这里是C:\ProgramFiles\Serv-U\，此路径可从通用方式进行读取）</param>
+        /// <param name="servUPath">Serv-U很目录绝对路径（这里是C:\ProgramFiles\Serv-U\，此路径可从通用方式进行读取）</param>
         /// <param name="size">空间大小 单位M</param>
-        public static void ChangeSpaceSZ(string name, string filePath, string size)
+        public static void ChangeSpaceSize(string name, string servUPath, string size)
         {
-            string servUPath = filePath + "\\ServUDaemon.ini";
-            IniFile a = new IniFile(servUPath);
+            string servUFile = servUPath + "\\ServUDaemon.ini";
+            IniFile a = new IniFile(servUFile);
 
             string key = "USER={0}|1";
             key = string.Format(key, name);
@@ -251,8 +250,8 @@ namespace VirtualMachine.ServUControlClass
         /// <param name="sysPath">Serv-U很目录绝对路径（这里是C:\ProgramFiles\Serv-U\，此路径可从通用方式进行读取）</param>
         public static void StopUser(string user, string sysPath)
         {
-            string servUPath = sysPath + "/ServUDaemon.ini";
-            IniFile a = new IniFile(servUPath);
+            string servUFile = sysPath + "/ServUDaemon.ini";
+            IniFile a = new IniFile(servUFile);
             a.IniWriteValue("GLOBAL", "ReloadSettings", "True");
             int i = 0;
             string uInfo = string.Empty;
@@ -273,8 +272,8 @@ namespace VirtualMachine.ServUControlClass
 
         public static void StartUser(string user, string sysPath)
         {
-            string servUPath = sysPath + "/ServUDaemon.ini";
-            IniFile a = new IniFile(servUPath);
+            string servUFile = sysPath + "/ServUDaemon.ini";
+            IniFile a = new IniFile(servUFile);
             a.IniWriteValue("GLOBAL", "ReloadSettings", "True");
             int i = 0;
             string uInfo = string.Empty;
@@ -300,7 +299,6 @@ namespace VirtualMachine.ServUControlClass
         /// <returns>true操作成功，false操作失败</returns>
         public static bool DeleteUser(string UserName, string servUPath)
         {
-            bool val = false;
             string servUFile = servUPath + "\\ServUDaemon.ini";
             IniFile a = new IniFile(servUFile);
             int i = 0;
@@ -345,14 +343,13 @@ namespace VirtualMachine.ServUControlClass
                         a.IniWriteValue("Domain1", "User" + b.ToString(), uInfo);
                         a.IniWriteValue("Domain1", "User" + i.ToString(), null);
                     }
-                    val = true;
-                    return val;
+                    return true;
                 }
 
 
             }
 
-            return val;
+            return false;
         }
 
         public class ServUser
