@@ -38,12 +38,12 @@ namespace VirtualMachine.UserGroupClass
 				return this._error_Getgroupinfo;
 			}
 		}
-		private string _error_Changegroupinf = "";
-		public string Error_ChangGroupInfo
+		private string _error_ChangeGroupInfo = "";
+		public string Error_ChangeGroupInfo
 		{
 			get
 			{
-				return this._error_Changegroupinf;
+				return this._error_ChangeGroupInfo;
 			}
 		}
 		private string _error_Getgroups = "";
@@ -63,7 +63,7 @@ namespace VirtualMachine.UserGroupClass
 			}
 		}
 		private string _error_ChangeGroupName = "";
-		public string Error_ChangeGroupname
+		public string Error_ChangeGroupName
 		{
 			get
 			{
@@ -158,17 +158,17 @@ namespace VirtualMachine.UserGroupClass
 			}
 			return result;
 		}
-		public bool ChangeGroupInf(string groupName, string groupComment)
+		public bool ChangeGroupInfo(string groupName, string groupComment)
 		{
-			this._error_Changegroupinf = "";
+			this._error_ChangeGroupInfo = "";
 			if (groupName == null || groupName == "")
 			{
-				this._error_Changegroupinf = "用户组名为空";
+				this._error_ChangeGroupInfo = "用户组名为空";
 				return false;
 			}
 			if (!WinGroupManager.IsExistsByWinAPI(groupName))
 			{
-				this._error_Changegroupinf = "该用户组不存在";
+				this._error_ChangeGroupInfo = "该用户组不存在";
 				return false;
 			}
 			try
@@ -177,7 +177,7 @@ namespace VirtualMachine.UserGroupClass
 			}
 			catch (Exception ex)
 			{
-				this._error_Changegroupinf = ex.Message;
+				this._error_ChangeGroupInfo = ex.Message;
 				return false;
 			}
 			return true;

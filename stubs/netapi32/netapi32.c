@@ -1,5 +1,5 @@
 /* Stand-in for netapi32's local user and group functions, loaded by Mono as libnetapi32.so
- * ("netapi32.dll") and libNetapi32.so ("Netapi32.dll") for UserClass (013) and UserGroupClass (007).
+ * ("netapi32.dll") and libNetapi32.so ("Netapi32.dll") for UserClass and UserGroupClass.
  * Only NetUserAdd (level 1), NetUserEnum (0), NetUserDel, NetUserChangePassword,
  * NetLocalGroupAdd (0, 1), NetLocalGroupEnum (0, 1), NetLocalGroupDel, NetLocalGroupAddMembers (3),
  * NetLocalGroupSetInfo (0: rename) and NetApiBufferFree. Strings are UTF-16 (LPWStr), structs as
