@@ -15,7 +15,6 @@ namespace VirtualMachine
     /// </summary>
     public class CreateMySQL_Form : Form
     {
-        // Fields
         private IContainer components = null;
         private Label label8;
         private RichTextBox remarkrichTextBox;
@@ -37,11 +36,10 @@ namespace VirtualMachine
         private VirtualMachineService serv;
         private string UserID = "0";
 
-        // Methods
-        public CreateMySQL_Form(VirtualMachineService services, string uid)
+        public CreateMySQL_Form(VirtualMachineService service, string uid)
         {
             this.InitializeComponent();
-            this.serv = services;
+            this.serv = service;
             this.UserID = uid;
         }
 
@@ -50,9 +48,9 @@ namespace VirtualMachine
             this.Close();
         }
 
-        private void button2_Click(object sender, EventArgs e)
+        private void createbutton_Click(object sender, EventArgs e)
         {
-            if (this.FullContent())
+            if (this.CheckInput())
             {
                 this.CreateDB();
             }
@@ -82,8 +80,7 @@ namespace VirtualMachine
                 // the create result stands and the close prompt still follows.
                 if (this.startcheckBox1.Checked)
                 {
-                    bool resst = this.serv.StartMyDBByName(this.nametextBox.Text, this.UserID);
-                    if (!resst)
+                    if (!this.serv.StartMyDBByName(this.nametextBox.Text, this.UserID))
                     {
                         MessageBox.Show("数据库启动失败");
                     }
@@ -101,9 +98,9 @@ namespace VirtualMachine
             }
         }
 
-        private bool FullContent()
+        private bool CheckInput()
         {
-            bool came = false;
+            bool valid = false;
             // Only name and password must be non-empty; size may be 0 and notes may be blank.
             // Equal passwords are checked only once both fields are filled.
             if ((this.nametextBox.Text != "") && (this.pwtextBox.Text != ""))
@@ -111,15 +108,15 @@ namespace VirtualMachine
                 if (this.pwtextBox.Text != this.againpwtextBox.Text)
                 {
                     MessageBox.Show("两次数据库密码不相同。");
-                    return came;
+                    return valid;
                 }
-                came = true;
+                valid = true;
             }
             else
             {
                 MessageBox.Show("请数据库信息填写完整。");
             }
-            return came;
+            return valid;
         }
 
         private void InitializeComponent()
@@ -170,7 +167,7 @@ namespace VirtualMachine
             this.createbutton.TabIndex = 7;
             this.createbutton.Text = "创建";
             this.createbutton.UseVisualStyleBackColor = true;
-            this.createbutton.Click += new EventHandler(this.button2_Click);
+            this.createbutton.Click += new EventHandler(this.createbutton_Click);
             this.label5.AutoSize = true;
             this.label5.Font = new Font("宋体", 12f, FontStyle.Regular, GraphicsUnit.Point, 0x86);
             this.label5.Location = new Point(150, 0x6b);
