@@ -56,7 +56,7 @@ namespace VirtualMachine.Tests
 		/// <summary>Opens the dialog, types the fields (Tab between them) and clicks 创建.</summary>
 		static Process Create(string name, string password, string again, out int windowsBefore)
 		{
-			ProcessStartInfo start = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../008_VirtualMachine/bin/Debug/VirtualMachine.exe") + " 1") { UseShellExecute = false };
+			ProcessStartInfo start = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../VirtualMachine/bin/Debug/VirtualMachine.exe") + " 1") { UseShellExecute = false };
 			start.EnvironmentVariables["DISPLAY"] = Display;
 			Process dialog = Process.Start(start);
 			string window = Run("xdotool", "search --sync --name \"My SQL\"").Split('\n')[0];
