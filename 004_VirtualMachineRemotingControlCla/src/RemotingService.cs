@@ -17,7 +17,7 @@ namespace VirtualMachine.RemotingControlClass
         private IISControl iisControl;//IIS控制对象
         private UserManager usercontrol;//用户管理对象
         private GroupManager groupControl;//组管理对象
-        private string servUOath = "";//serv路径
+        private string servUPath = "";//serv路径
         private ServUControl servUControl;//servU控制对象
         private string servicePath = "";
         
@@ -36,8 +36,8 @@ namespace VirtualMachine.RemotingControlClass
             {
                 servicePath = servicePath.Substring(0, servicePath.IndexOf("VirtualMeachineService.exe"));
             }
-            servUOath = File.ReadAllText(servicePath + @"config\servU.txt", Encoding.Default);//读取ServU的路径
-            servUControl = new ServUControl(servUOath);//初始化ServU控制对象
+            servUPath = File.ReadAllText(servicePath + @"config\servU.txt", Encoding.Default);//读取ServU的路径
+            servUControl = new ServUControl(servUPath);//初始化ServU控制对象
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <param name="password">站点密码</param>
         /// <param name="size">站点大小</param>
         /// <param name="connects">站点最大连接数</param>
-        /// <param name="domain">域名及绑定的端口号。例：www.test.com:80。如果要绑定多个域名及IP地址。域名与域名之间用;区分，例如：“www.test1.com:80,IP地址,Bee;www.test2.com:8080,127.0.0.1,Bird”</param>
+        /// <param name="domain">IP地址、端口及域名，以,分隔；多个之间用;区分，例如：“127.0.0.1,80,www.test1.com;127.0.0.1,80,www.test2.com”</param>
         /// <param name="createDate">创建时间（暂未使用）</param>
         /// <param name="stopDate">到期时间（暂未使用）</param>
         /// <param name="script">站点脚本类型</param>
@@ -188,7 +188,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <summary>
         /// 判断要创建的域名是否在IIS中存在
         /// </summary>
-        /// <param name="domain">域名和端口,格式：www.testa.com:80,IP地址,Bee;www.testa.com:8080,IP地址,Bee</param>
+        /// <param name="domain">IP地址、端口及域名,格式：127.0.0.1,80,www.testa.com</param>
         /// <returns>返回true表示域名已经存在，不能再创建</returns>
         public bool IsDomainExist(string domain)
         {
@@ -227,7 +227,6 @@ namespace VirtualMachine.RemotingControlClass
             string createDate, string stopDate, string script, string banonymous, string state, string filePath,
             string remark, string indexes, string appPoolName, List<string> theScripts)
         {
-            bool bState = false;
             IISManager.DeleteWebSite(siteName);
 
             List<string> domains = new List<string>();
@@ -240,7 +239,7 @@ namespace VirtualMachine.RemotingControlClass
             }
             string siteID = "0";
 
-            bState = iisSiteControl.CreateSite(siteName, password, 80, int.Parse(connects), IPS, domains, filePath, indexes, appPoolName, SetScripts(script, theScripts),ref siteID);
+            iisSiteControl.CreateSite(siteName, password, 80, int.Parse(connects), IPS, domains, filePath, indexes, appPoolName, SetScripts(script, theScripts),ref siteID);
             return siteID;
         }
         #endregion
@@ -303,15 +302,15 @@ namespace VirtualMachine.RemotingControlClass
         }
 
         /// <summary>
-        /// 获取dir的ACL,并赋予三个权限(强制性的)
+        /// 生成目录的ACL,赋予站点用户、Administrator和System三个权限(强制性的)
         /// </summary>
-        /// <param name="dirName"></param>
+        /// <param name="userName"></param>
         /// <returns></returns>
-        private System.Security.AccessControl.DirectorySecurity DirAccessControl(string dirName)
+        private System.Security.AccessControl.DirectorySecurity DirAccessControl(string userName)
         {
             System.Security.AccessControl.DirectorySecurity dirSec = new System.Security.AccessControl.DirectorySecurity();
             dirSec.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(
-                new System.Security.Principal.NTAccount(dirName), System.Security.AccessControl.FileSystemRights.ReadData |
+                new System.Security.Principal.NTAccount(userName), System.Security.AccessControl.FileSystemRights.ReadData |
                 System.Security.AccessControl.FileSystemRights.WriteData | System.Security.AccessControl.FileSystemRights.AppendData |
                 System.Security.AccessControl.FileSystemRights.ReadExtendedAttributes | System.Security.AccessControl.FileSystemRights.WriteExtendedAttributes |
                 System.Security.AccessControl.FileSystemRights.ReadAttributes | System.Security.AccessControl.FileSystemRights.WriteAttributes |
@@ -332,9 +331,9 @@ namespace VirtualMachine.RemotingControlClass
         /// 重设文件夹权限
         /// </summary>
         /// <param name="dirPath"></param>
-        /// <param name="dirName"></param>
+        /// <param name="userName"></param>
         /// <returns></returns>
-        public bool ResetDir(string dirPath, string dirName)
+        public bool ResetDir(string dirPath, string userName)
         {
             try
             {
@@ -343,7 +342,7 @@ namespace VirtualMachine.RemotingControlClass
                     Directory.CreateDirectory(dirPath);
                 }
 
-                Directory.SetAccessControl(dirPath, DirAccessControl(dirName));
+                Directory.SetAccessControl(dirPath, DirAccessControl(userName));
                 return true;
 
             }
@@ -608,10 +607,10 @@ namespace VirtualMachine.RemotingControlClass
             return bState;
         }
 
-        public bool IISRestore(string fileName, uint vertion)
+        public bool IISRestore(string fileName, uint version)
         {
             bool bState = false;
-            bState = iisControl.IISRestore(fileName, vertion);
+            bState = iisControl.IISRestore(fileName, version);
             return bState;
         }
 
@@ -633,7 +632,7 @@ namespace VirtualMachine.RemotingControlClass
         /// </summary>
         /// <param name="pools"></param>
         /// <returns></returns>
-        public bool CreateApppool(string[] pools)
+        public bool CreateAppPool(string[] pools)
         {
             bool bState = false;
             foreach (string p in pools)
@@ -781,7 +780,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public string GetPath()
         {
-            return servUOath;
+            return servUPath;
         }
 
         #region 用户、组管理

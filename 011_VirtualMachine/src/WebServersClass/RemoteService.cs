@@ -143,7 +143,7 @@ namespace VirtualMachine.WebServersClass
         /// </summary>
         public static bool CreateAppPool(string name)
         {
-            return service.CreateApppool(new string[] { name });
+            return service.CreateAppPool(new string[] { name });
         }
         public static bool DeleteAppPopl(string name)
         {
@@ -176,7 +176,7 @@ namespace VirtualMachine.WebServersClass
         }
         public static bool CreateAppPool(string[] pools)
         {
-            return service.CreateApppool(pools);
+            return service.CreateAppPool(pools);
         }
 
         public static bool DeleteAppPool(string[] pools)
