@@ -50,7 +50,7 @@ namespace VirtualMachine.Tests
 			File.Move(db, kept);
 			try
 			{
-				Assert.Contains("Install of VirtualMachine.StupClass.VerstualMathineInstaller done.", Installer(""));
+				Assert.Contains("Install of VirtualMachine.StupClass.VirtualMachineInstaller done.", Installer(""));
 				Assert.Equal(File.ReadAllBytes(ServiceTests.Run("configbackup/VirtualMeachine.mdb")), File.ReadAllBytes(db));
 			}
 			finally

@@ -17,14 +17,14 @@ namespace VirtualMachine.StupClass
         public StupEnvironmentTestClass()
         {
         }
-        private bool testpro(string pro)
+        private bool IsProcessRunning(string pro)
         {
 
 
             // The match is exact and case-sensitive on the process name without its extension. Any
             // one matching process is enough.
-            Process[] pp = Process.GetProcesses();
-            foreach (Process p in pp)
+            Process[] processes = Process.GetProcesses();
+            foreach (Process p in processes)
             {
                 if (p.ProcessName == pro)
                 {
@@ -84,8 +84,8 @@ namespace VirtualMachine.StupClass
                 FileSystemRights.ReadData | FileSystemRights.ReadExtendedAttributes |
                 FileSystemRights.ReadAttributes | FileSystemRights.ReadPermissions, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                 PropagationFlags.None, AccessControlType.Allow));
-            // NTAccount names are resolved only when the ACL is applied. An account name that does
-            // not exist makes SetAccessControl throw.
+            // NTAccount names are resolved to SIDs as each rule is added. An account name that does
+            // not exist makes AddAccessRule throw.
             Sec.AddAccessRule(new FileSystemAccessRule(new NTAccount("Administrator"),
                 FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                 PropagationFlags.None, AccessControlType.Allow));
@@ -139,7 +139,7 @@ namespace VirtualMachine.StupClass
         {
             // This checks only that the inetinfo process is running. An installed but stopped IIS
             // reports false.
-            return testpro("inetinfo");
+            return IsProcessRunning("inetinfo");
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace VirtualMachine.StupClass
         /// <returns></returns>
         public bool TestMsSQL()
         {
-           return testpro("sqlservr");
+           return IsProcessRunning("sqlservr");
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace VirtualMachine.StupClass
         /// <returns></returns>
         public bool TestMySQL()
         {
-            return testpro("mysqld-nt");
+            return IsProcessRunning("mysqld-nt");
         }
         /// <summary>
         /// 测试.Net是否安装
@@ -169,8 +169,7 @@ namespace VirtualMachine.StupClass
             // .NETFramework registry key exists. The check does not confirm that version 2.0
             // specifically is installed.
             bool flag = false;
-            string mWinDir = Environment.SystemDirectory;
-            if (File.Exists(mWinDir + "\\MSCOREE.DLL"))
+            if (File.Exists(Environment.SystemDirectory + "\\MSCOREE.DLL"))
             {
                 RegistryKey rk = Registry.LocalMachine;
                 rk = rk.OpenSubKey("software\\microsoft\\.netframework");

@@ -14,7 +14,7 @@ namespace VirtualMachine.StupClass
     /// Install and Uninstall overrides.
     /// </summary>
     [System.ComponentModel.RunInstaller(true)]
-    public class VerstualMathineInstaller : System.Configuration.Install.Installer
+    public class VirtualMachineInstaller : System.Configuration.Install.Installer
     {
         private System.ComponentModel.IContainer components;
 
@@ -40,7 +40,7 @@ namespace VirtualMachine.StupClass
  
         }
 
-        public VerstualMathineInstaller()
+        public VirtualMachineInstaller()
         {
             InitializeComponent();
 
@@ -59,7 +59,7 @@ namespace VirtualMachine.StupClass
         /// </summary>
         private void movedbfile()
         {
-            string path = Context.Parameters["assemblypath"].ToString();
+            string path = Context.Parameters["assemblypath"];
             // This assumes the assembly file is named StupClass.dll. If that name is absent,
             // IndexOf returns -1 and Remove throws.
             path = path.Remove(path.IndexOf("\\StupClass.dll"));
@@ -106,8 +106,7 @@ namespace VirtualMachine.StupClass
             }
 
             // A failure here only shows a warning, and the install continues.
-            bool startaspnet = this.TestStup.StartASPNET2();
-            if (!startaspnet)
+            if (!this.TestStup.StartASPNET2())
             {
                 MessageBox.Show("程序无法启动IIS Web服务扩展里的 ASP.NET v2.0.50727,请手工启动。");
             }
