@@ -214,8 +214,8 @@ namespace VirtualMachine.XMLControlClass
 
         public List<string> GetScripts()
         {
-            // The scripts section holds six flags that map to the order written by SetScripts.
-            return ChooeseScripts("scripts");
+            // The scripts section holds six script maps, in the order that SetScripts writes them.
+            return ChooseScripts("scripts");
         }
 
         /// <summary>
@@ -223,9 +223,9 @@ namespace VirtualMachine.XMLControlClass
         /// of each of its children in order. Null means only that the file is missing;
         /// Error_Message then holds the reason.
         /// </summary>
-        private List<string> ChooeseScripts(string node)
+        private List<string> ChooseScripts(string node)
         {
-            // 创一个返回储存所有index的列表
+            // 创一个返回储存该节点下所有值的列表
             List<string> indexs = new List<string>();
 
             _error_Message = "";
@@ -263,7 +263,7 @@ namespace VirtualMachine.XMLControlClass
         public List<string> GetDefaultScripts()
         {
             // DefaultScripts is read the same way as scripts, but it has no setter in this class.
-            return ChooeseScripts("DefaultScripts");
+            return ChooseScripts("DefaultScripts");
         }
 
         public bool SetScripts(List<string> scripts)
@@ -313,7 +313,7 @@ namespace VirtualMachine.XMLControlClass
 
         public List<string> GetPool()
         {
-            // 创一个返回储存所有index的列表
+            // 创一个返回储存所有应用程序池的列表
             List<string> indexs = new List<string>();
 
             _error_Message = "";
@@ -375,7 +375,7 @@ namespace VirtualMachine.XMLControlClass
                     // reads them back in that same order.
                     XmlElement xe = xmlDoc.CreateElement("item");
                     xe.InnerText = item;
-                    XmlNode NodeToInsert = IndexNode.AppendChild(xe);
+                    IndexNode.AppendChild(xe);
                 }
             }
 
@@ -518,7 +518,7 @@ namespace VirtualMachine.XMLControlClass
 
         #endregion
 
-        #region ACisFtp SQLPla
+        #region FtpSet DBSet PlanTast LogData
 
         /// <summary>
         /// 返回系统中自动开启Ftp的状态
@@ -608,7 +608,7 @@ namespace VirtualMachine.XMLControlClass
         }
 
         /// <summary>
-        /// 返回MySql数据库的备份文件的路径（目前的数据库备份文件）
+        /// 返回默认的替换数据库的文件路径（Mysql）
         /// </summary>
         public string GetMYDBFilePath()
         {
@@ -624,8 +624,8 @@ namespace VirtualMachine.XMLControlClass
             XmlNode Config = xmlDoc.SelectSingleNode("Config");                 // 当前选择的根节点
             XmlNode DBSet = Config.SelectSingleNode("DBSet"); // 当前选择的子节点
             // This shares DBSet with DBFilePath but is a separate element, MYDBFilePath.
-            XmlNode DBFilePathNode = DBSet.SelectSingleNode("MYDBFilePath");
-            return DBFilePathNode.InnerText;
+            XmlNode MYDBFilePathNode = DBSet.SelectSingleNode("MYDBFilePath");
+            return MYDBFilePathNode.InnerText;
         }
 
 
@@ -646,8 +646,8 @@ namespace VirtualMachine.XMLControlClass
 
             XmlNode Config = xmlDoc.SelectSingleNode("Config");                 // 当前选择的根节点
             XmlNode DBSet = Config.SelectSingleNode("DBSet"); // 当前选择的子节点
-            XmlNode DBFilePathNode = DBSet.SelectSingleNode("MYDBFilePath");
-            DBFilePathNode.InnerText = path;
+            XmlNode MYDBFilePathNode = DBSet.SelectSingleNode("MYDBFilePath");
+            MYDBFilePathNode.InnerText = path;
             xmlDoc.Save(filePath);
             return true;
         }
@@ -668,11 +668,11 @@ namespace VirtualMachine.XMLControlClass
 
             XmlNode Config = xmlDoc.SelectSingleNode("Config");                 // 当前选择的根节点
             XmlNode DBSet = Config.SelectSingleNode("DBSet"); // 当前选择的子节点
-            XmlNode SaPasswordodeNode = DBSet.SelectSingleNode("SaPassword");
+            XmlNode SaPasswordNode = DBSet.SelectSingleNode("SaPassword");
             // The file holds only ciphertext. The value is decrypted on every read, and
             // SetSaPassword must stay the only writer so the two stay in step.
             ICryption c = new SymmetricCryption();
-            return c.Decrypt(SaPasswordodeNode.InnerText);
+            return c.Decrypt(SaPasswordNode.InnerText);
         }
 
         /// <summary>
@@ -692,11 +692,11 @@ namespace VirtualMachine.XMLControlClass
 
             XmlNode Config = xmlDoc.SelectSingleNode("Config");                 // 当前选择的根节点
             XmlNode DBSet = Config.SelectSingleNode("DBSet"); // 当前选择的子节点
-            XmlNode SaPasswordodeNode = DBSet.SelectSingleNode("SaPassword");
+            XmlNode SaPasswordNode = DBSet.SelectSingleNode("SaPassword");
             ICryption c = new SymmetricCryption();
             // The password is encrypted before it is stored, so the plain text never reaches the
             // file through this class.
-            SaPasswordodeNode.InnerText = c.Encrypt(password);
+            SaPasswordNode.InnerText = c.Encrypt(password);
             xmlDoc.Save(filePath);
             return true;
         }
@@ -803,8 +803,8 @@ namespace VirtualMachine.XMLControlClass
 
             XmlNode Config = xmlDoc.SelectSingleNode("Config");                 // 当前选择的根节点
             // PlanTastState is a sibling of PlanTast under Config, not a child of it.
-            XmlNode PlanTastNode = Config.SelectSingleNode("PlanTastState"); // 当前选择的子节点
-            return PlanTastNode.InnerText;
+            XmlNode PlanTastStateNode = Config.SelectSingleNode("PlanTastState"); // 当前选择的子节点
+            return PlanTastStateNode.InnerText;
         }
 
         /// <summary>
@@ -822,8 +822,8 @@ namespace VirtualMachine.XMLControlClass
             }
 
             XmlNode Config = xmlDoc.SelectSingleNode("Config");                 // 当前选择的根节点
-            XmlNode PlanTastNode = Config.SelectSingleNode("PlanTastState"); // 当前选择的子节点
-            PlanTastNode.InnerText = state;
+            XmlNode PlanTastStateNode = Config.SelectSingleNode("PlanTastState"); // 当前选择的子节点
+            PlanTastStateNode.InnerText = state;
             xmlDoc.Save(filePath);
             return true;
         }
