@@ -283,16 +283,16 @@ namespace VirtualMachine.Tests
 			{
 				Browser browser = Browser.Admin();
 				browser.Get("systemSet.aspx");
-				Assert.Equal(group, Field(browser, "c_userRow"));
+				Assert.Equal(group, Field(browser, "c_userGroup"));
 				Assert.Equal(days, Field(browser, "c_logdays"));
-				Post(browser, "c_userRow", name, "Button4", "保存");
+				Post(browser, "c_userGroup", name, "Button4", "保存");
 				Assert.Contains("showOk.aspx", browser.Url);
 				Assert.Equal(name, service.GetGroupName());
 				Assert.Contains("G\t" + name + "\t", File.ReadAllText(ServiceTests.Run("accounts/accounts.txt")));
 
 				browser.Get("systemSet.aspx");
-				Post(browser, "c_userRow", "typed", "c_logdays", "7", "Button2", "重置");
-				Assert.Equal(name, Field(browser, "c_userRow"));
+				Post(browser, "c_userGroup", "typed", "c_logdays", "7", "Button2", "重置");
+				Assert.Equal(name, Field(browser, "c_userGroup"));
 				Post(browser, "c_logdays", "7", "Button5", "重置");
 				Assert.Equal(days, Field(browser, "c_logdays"));
 				Post(browser, "c_logdays", "45", "Button6", "保存");

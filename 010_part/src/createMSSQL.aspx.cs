@@ -32,7 +32,7 @@ public partial class admin_createMSSQL : System.Web.UI.Page
         }
         // The short-circuit means GetSaPassword is called only when MSSQL answered, and creation
         // is blocked while sa has no password.
-        if (vmService.TestMsSQL()&&vmService.GetSaPassword().ToString().Length == 0)
+        if (vmService.TestMsSQL()&&vmService.GetSaPassword().Length == 0)
         {
             Button1.Disabled = true;
             c_dbname.Value = "MSSQL的sa密码为空,不允许创建!";
@@ -74,17 +74,17 @@ public partial class admin_createMSSQL : System.Web.UI.Page
         {
             stopdate = createdate;
         }
-        string filepath = "";
+        string message = "";
         // When creation fails, the ref value is added to the error message, so it is URL-encoded
         // in the redirect.
-        if (vmService.CreateDateBase(Session["uid"].ToString(), dbname, password, "MSSQL", dbsize, createdate, stopdate, "", remark, ref filepath))
+        if (vmService.CreateDateBase(Session["uid"].ToString(), dbname, password, "MSSQL", dbsize, createdate, stopdate, "", remark, ref message))
         {
             Response.Redirect("showOk.aspx?message=创建数据库成功!&goback=databaseManage.aspx");
         }
         else
         {
             // goback=2 skips the posted form and returns two history steps.
-            Response.Redirect("showError.aspx?message=创建数据库失败" + Server.UrlEncode(filepath) + "!&goback=2");
+            Response.Redirect("showError.aspx?message=创建数据库失败" + Server.UrlEncode(message) + "!&goback=2");
         }
 
     }

@@ -27,7 +27,7 @@ public partial class admin_createMySQL : System.Web.UI.Page
             c_dbname.Value = "MYSQL未启动或未完装!";
             c_dbname.Disabled = true;
         }
-        if (vmService.TestMySQL() && vmService.GetRootPassword().ToString().Length == 0)
+        if (vmService.TestMySQL() && vmService.GetRootPassword().Length == 0)
         {
             Button1.Disabled = true;
             c_dbname.Value = "MYSQL的root密码为空,不允许创建!";
@@ -67,14 +67,14 @@ public partial class admin_createMySQL : System.Web.UI.Page
         { 
             endDate = date; 
         }
-        string resstr = "";
-        if (vmService.CreateDateBase(Session["uid"].ToString(), dbname, password, "MYSQL", size, date, endDate, "", remark, ref resstr))
+        string message = "";
+        if (vmService.CreateDateBase(Session["uid"].ToString(), dbname, password, "MYSQL", size, date, endDate, "", remark, ref message))
         {
             Response.Redirect("showOk.aspx?message="+Server.UrlEncode("创建数据库成功!")+"&goback="+Server.UrlEncode("databaseManage.aspx"));
         }
         else
         {
-            Response.Redirect("showError.aspx?message=" + Server.UrlEncode("创建数据库失败!") + Server.UrlEncode(resstr) +"&goback=2");
+            Response.Redirect("showError.aspx?message=" + Server.UrlEncode("创建数据库失败!") + Server.UrlEncode(message) +"&goback=2");
         }
     }
 }

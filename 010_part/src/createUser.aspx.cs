@@ -28,7 +28,7 @@ public partial class admin_createUser : System.Web.UI.Page
         string phone = c_Phone.Value;
         string email = c_Email.Value;
         string address = c_Address.Value;
-        string remark = c_Reamrk.Value;
+        string remark = c_Remark.Value;
         string ip = Request.UserHostAddress.ToString();
         string date = DateTime.Now.ToShortDateString();
         string uid = Session["uid"].ToString();

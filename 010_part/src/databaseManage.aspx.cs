@@ -52,8 +52,8 @@ public partial class admin_databaseManage : System.Web.UI.Page
     {
         if (e.Row.RowType == DataControlRowType.DataRow)
         {
-            // The three row buttons must sit in the eighth column of the grid template, or
-            // FindControl returns null and the casts below throw.
+            // FindControl on the cell searches the whole row; a button missing from the template gives
+            // null, and its first use below throws.
             Button bt1 = (Button)e.Row.Cells[7].FindControl("Button1");
             Button bt2 = (Button)e.Row.Cells[7].FindControl("Button2");
             Button bt3 = (Button)e.Row.Cells[7].FindControl("Button3");
@@ -77,8 +77,7 @@ public partial class admin_databaseManage : System.Web.UI.Page
             }
             else
             {
-                Button bt = (Button)e.Row.Cells[7].FindControl("Button1");
-                bt.Text = "停止";
+                bt1.Text = "停止";
                 cell.ForeColor = Color.Green;
             }
 

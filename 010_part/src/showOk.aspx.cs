@@ -33,9 +33,7 @@ public partial class admin_showOk : System.Web.UI.Page
         }
         else
         {
-            Request.QueryString["goback"].ToString().Replace("[!]", "&");
-            // The line above has no effect because strings are immutable. This line does the [!]
-            // to & replacement that updateUser relies on.
+            // The [!] to & replacement is what updateUser relies on.
             string target = Request.QueryString["goback"].ToString().Replace("[!]", "&");
             if (IsLocalUrl(target))
             {

@@ -24,17 +24,14 @@ public partial class systemSet : System.Web.UI.Page
     }
     public void bindForm()
     {
-        string gn = vmService.GetGroupName();
-        c_userRow.Value = gn;
+        c_userGroup.Value = vmService.GetGroupName();
 
-        string ldd = vmService.GetLogDeleteDay();
-        c_logdays.Value = ldd;
+        c_logdays.Value = vmService.GetLogDeleteDay();
 
     }
     protected void Button2_ServerClick(object sender, EventArgs e)
     {
-        string gn = vmService.GetGroupName();
-        c_userRow.Value = gn;
+        c_userGroup.Value = vmService.GetGroupName();
     }
     protected void Button6_Click(object sender, EventArgs e)
     {
@@ -54,15 +51,14 @@ public partial class systemSet : System.Web.UI.Page
     }
     protected void Button5_Click(object sender, EventArgs e)
     {
-        string ldd = vmService.GetLogDeleteDay();
-        c_logdays.Value = ldd;
+        c_logdays.Value = vmService.GetLogDeleteDay();
     }
     protected void Button4_ServerClick(object sender, EventArgs e)
     {
-        string userRow = c_userRow.Value;
-        if (userRow != "")
+        string groupName = c_userGroup.Value;
+        if (groupName != "")
         {
-            if (vmService.SetGroupName(userRow))
+            if (vmService.SetGroupName(groupName))
             {
                 Response.Redirect("showOk.aspx?message="+Server.UrlEncode("修改用户组成功!")+"&goback=1");
             }

@@ -57,9 +57,9 @@ public partial class admin_updateSite : System.Web.UI.Page
         }
         //脚本
         string[] arr = dr[0]["script"].ToString().Split(',');
-        foreach (string i1 in arr)
+        foreach (string script in arr)
         {
-            switch (i1)
+            switch (script)
             {
                 case "asp":
                     c_asp.Checked = true;
@@ -82,8 +82,8 @@ public partial class admin_updateSite : System.Web.UI.Page
             }     
         }
         //域名
-        string siteSql = dr[0]["SDomain"].ToString();
-        string[] arrSite = siteSql.Split(';');
+        string domains = dr[0]["SDomain"].ToString();
+        string[] arrSite = domains.Split(';');
         foreach (string s in arrSite)
         {
             string[] sArr = s.Split(',');
@@ -100,7 +100,7 @@ public partial class admin_updateSite : System.Web.UI.Page
     }
     protected void Button1_ServerClick(object sender, EventArgs e)
     {
-        string n = c_username.Value;
+        string username = c_username.Value;
         string pass1 = c_pass1.Value;
         string size = c_size.Value;
         string connects = c_connects.Value;
@@ -124,7 +124,7 @@ public partial class admin_updateSite : System.Web.UI.Page
         }
 
         //检查
-        if (n == "")
+        if (username == "")
         {
             Response.Write("<script language='javascript'>alert('用户名不能为空!');history.go(-1);</script>");
             Response.End();
@@ -184,19 +184,19 @@ public partial class admin_updateSite : System.Web.UI.Page
       if (asp2) { ss += "asp.net2"; }
       if (ban) { ss = ss.TrimEnd(',') + ",ban"; }
       //允许匿名
-      string no="0";
+      string anonymous="0";
       string run = "0";
-      if (allownoname) {no="1";}
+      if (allownoname) {anonymous="1";}
       if (runnow) { run = "1"; }
 
-      string resstr = "";
-      if (vmService.ChangeIISSiteInfo(Request.QueryString["sid"].ToString(), n, pass1, size,  connects, domain, stopDate, ss, no, run, docs,   remark,   Session["uid"].ToString(), ref resstr))
+      string message = "";
+      if (vmService.ChangeIISSiteInfo(Request.QueryString["sid"].ToString(), username, pass1, size,  connects, domain, stopDate, ss, anonymous, run, docs,   remark,   Session["uid"].ToString(), ref message))
         {
             Response.Redirect("showOk.aspx?message="+ Server.UrlEncode("修改站点成功")+"&goback="+Server.UrlEncode("siteManage.aspx"));
         }
         else
         {
-            Response.Redirect("showError.aspx?message=" + Server.UrlEncode("修改站点失败" + resstr)+"&goback=1");
+            Response.Redirect("showError.aspx?message=" + Server.UrlEncode("修改站点失败" + message)+"&goback=1");
         }
     }
     protected void Button2_Click(object sender, EventArgs e)

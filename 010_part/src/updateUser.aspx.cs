@@ -52,7 +52,7 @@ public partial class admin_updateUser : System.Web.UI.Page
         c_Email.Value = rows[0]["email"].ToString();
         c_Mname.Value = rows[0]["Mname"].ToString();
         c_Phone.Value = rows[0]["phone"].ToString();
-        c_Reamrk.Value = rows[0]["remark"].ToString();
+        c_Remark.Value = rows[0]["remark"].ToString();
         c_Rname.Value = rows[0]["rname"].ToString();
         // The id is kept in a form field because the submit reads it from there, not from the
         // query string.
@@ -70,10 +70,8 @@ public partial class admin_updateUser : System.Web.UI.Page
         string c_Phone = this.c_Phone.Value;
         string c_Email = this.c_Email.Value;
         string c_Address = this.c_Address.Value;
-        string c_Reamrk = this.c_Reamrk.Value;
+        string c_Remark = this.c_Remark.Value;
 
-        string c_lastLoginIP = Request.UserHostAddress.ToString();
-        string c_lastLoginDate = DateTime.Now.ToShortDateString();
         string c_operator = Session["uid"].ToString();
         string id = c_mid.Value.ToString();
 
@@ -109,8 +107,8 @@ public partial class admin_updateUser : System.Web.UI.Page
         }
         if (isok)
         {
-            // The operator's id from the session is passed along, and a missing uid throws here.
-            if (vmService.ChangeUserInfo(id, c_Rname, c_Mname, c_Mpassword2, c_Phone, c_Email, c_Address, c_Reamrk,Session["uid"].ToString()))
+            // The operator's id from the session is passed along (a missing uid has already thrown above).
+            if (vmService.ChangeUserInfo(id, c_Rname, c_Mname, c_Mpassword2, c_Phone, c_Email, c_Address, c_Remark,Session["uid"].ToString()))
             {
                 // [!] stands in for & inside the goback value, since a bare & would end that
                 // parameter. showOk turns it back into &. A missing pageIndex parameter gives an

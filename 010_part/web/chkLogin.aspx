@@ -1,1 +1,1 @@
-<%@ Page Language="C#" CodeFile="admin_ChkLogin.aspx.cs" Inherits="admin_chkLogin" %>
+<%@ Page Language="C#" CodeFile="chkLogin.aspx.cs" Inherits="admin_chkLogin" %>

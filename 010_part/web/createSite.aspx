@@ -1,4 +1,4 @@
-<%@ Page Language="C#" CodeFile="admin_CreateSite.aspx.cs" Inherits="admin_createSite" %>
+<%@ Page Language="C#" CodeFile="createSite.aspx.cs" Inherits="admin_createSite" %>
 <!DOCTYPE html>
 <html>
 <head><meta charset="utf-8"><title>创建站点</title></head>

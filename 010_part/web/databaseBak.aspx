@@ -1,4 +1,4 @@
-<%@ Page Language="C#" CodeFile="admin_DatabaseBak.aspx.cs" Inherits="admin_databaseBak" %>
+<%@ Page Language="C#" CodeFile="databaseBak.aspx.cs" Inherits="admin_databaseBak" %>
 <!DOCTYPE html>
 <html>
 <head><meta charset="utf-8"><title>数据库备份</title></head>

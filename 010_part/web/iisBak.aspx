@@ -1,4 +1,4 @@
-<%@ Page Language="C#" CodeFile="admin_IISBak.aspx.cs" Inherits="admin_iisBak" %>
+<%@ Page Language="C#" CodeFile="iisBak.aspx.cs" Inherits="admin_iisBak" %>
 <!DOCTYPE html>
 <html>
 <head><meta charset="utf-8"><title>IIS备份</title></head>

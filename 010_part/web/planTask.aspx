@@ -1,4 +1,4 @@
-<%@ Page Language="C#" CodeFile="admin_PlanTask.aspx.cs" Inherits="admin_planTask" %>
+<%@ Page Language="C#" CodeFile="planTask.aspx.cs" Inherits="admin_planTask" %>
 <!DOCTYPE html>
 <html>
 <head><meta charset="utf-8"><title>计划任务</title></head>

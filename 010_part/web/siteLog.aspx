@@ -1,4 +1,4 @@
-<%@ Page Language="C#" CodeFile="admin_SiteLog.aspx.cs" Inherits="admin_siteLog" %>
+<%@ Page Language="C#" CodeFile="siteLog.aspx.cs" Inherits="admin_siteLog" %>
 <!DOCTYPE html>
 <html>
 <head><meta charset="utf-8"><title>站点日志</title></head>

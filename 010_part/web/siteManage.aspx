@@ -1,4 +1,4 @@
-<%@ Page Language="C#" CodeFile="admin_SiteManage.aspx.cs" Inherits="admin_siteManage" %>
+<%@ Page Language="C#" CodeFile="siteManage.aspx.cs" Inherits="admin_siteManage" %>
 <!DOCTYPE html>
 <html>
 <head><meta charset="utf-8"><title>站点管理</title>

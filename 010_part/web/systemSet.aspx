@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <table>
-<tr><td>用户组</td><td><input type="text" id="c_userRow" runat="server" />
+<tr><td>用户组</td><td><input type="text" id="c_userGroup" runat="server" />
 	<input type="submit" id="Button4" runat="server" value="保存" onserverclick="Button4_ServerClick" />
 	<input type="submit" id="Button2" runat="server" value="重置" onserverclick="Button2_ServerClick" /></td></tr>
 <tr><td>日志保留天数</td><td><input type="text" id="c_logdays" runat="server" />

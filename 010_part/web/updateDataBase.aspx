@@ -1,4 +1,4 @@
-<%@ Page Language="C#" CodeFile="admin_UpdateDataBase.aspx.cs" Inherits="updateDataBase" %>
+<%@ Page Language="C#" CodeFile="updateDataBase.aspx.cs" Inherits="updateDataBase" %>
 <!DOCTYPE html>
 <html>
 <head><meta charset="utf-8"><title>修改数据库</title></head>

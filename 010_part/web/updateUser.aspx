@@ -12,7 +12,7 @@
 <tr><td>电话</td><td><input type="text" id="c_Phone" runat="server" /></td></tr>
 <tr><td>Email</td><td><input type="text" id="c_Email" runat="server" /></td></tr>
 <tr><td>地址</td><td><input type="text" id="c_Address" runat="server" /></td></tr>
-<tr><td>备注</td><td><textarea id="c_Reamrk" runat="server"></textarea></td></tr>
+<tr><td>备注</td><td><textarea id="c_Remark" runat="server"></textarea></td></tr>
 <tr><td>最后登录</td><td><asp:Label ID="Label4" runat="server" /><input type="hidden" id="c_mid" runat="server" /></td></tr>
 <tr><td></td><td><input type="submit" id="Submit1" runat="server" value="修改" onserverclick="Submit1_ServerClick" /></td></tr>
 </table>

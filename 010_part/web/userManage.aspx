@@ -1,4 +1,4 @@
-<%@ Page Language="C#" CodeFile="admin_UserManage.aspx.cs" Inherits="userManage" %>
+<%@ Page Language="C#" CodeFile="userManage.aspx.cs" Inherits="userManage" %>
 <!DOCTYPE html>
 <html>
 <head><meta charset="utf-8"><title>管理员列表</title></head>

@@ -36,9 +36,7 @@ public partial class admin_planTask : System.Web.UI.Page
 	/// </summary>
     public void bindForm()
 	{
-	    string planTime="";
-	    planTime = vmService.GetPlanTime();		
-		Text1.Value=planTime;
+		Text1.Value=vmService.GetPlanTime();
 
 		string planTimeState=vmService.GetPlanTimeState();
 		if(planTimeState=="Run")

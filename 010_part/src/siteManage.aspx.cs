@@ -128,11 +128,10 @@ public partial class admin_siteManage : System.Web.UI.Page
 
         if (e.CommandName == "删除")
         {
-            string id = sid;
-            string[] s = id.Split('|');
+            string[] s = sid.Split('|');
             sid = s[0];
-            string sdomain = s[1];
-            vmService.DeleteIISState(sid, sdomain, Session["uid"].ToString());
+            string sname = s[1];
+            vmService.DeleteIISState(sid, sname, Session["uid"].ToString());
         }
 
         if (e.CommandName == "设置")
@@ -177,8 +176,8 @@ public partial class admin_siteManage : System.Web.UI.Page
             if (Chk.Checked == true)
             {
                 string sid = GridView1.Rows[i].Cells[1].Text;
-                string sdomain = GridView1.Rows[i].Cells[2].Text;
-                vmService.DeleteIISState(sid, sdomain, Session["uid"].ToString());
+                string sname = GridView1.Rows[i].Cells[2].Text;
+                vmService.DeleteIISState(sid, sname, Session["uid"].ToString());
             }
         }
         searchForm(GridView1.PageIndex);
@@ -195,9 +194,8 @@ public partial class admin_siteManage : System.Web.UI.Page
             CheckBox Chk = GridView1.Rows[i].FindControl("CheckBox1") as CheckBox;
             if (Chk.Checked == true)
             {
-                string sid = GridView1.Rows[i].Cells[1].Text;
-                string sdomain = GridView1.Rows[i].Cells[2].Text;
-                vmService.StopIISSite(sdomain, Session["uid"].ToString());
+                string sname = GridView1.Rows[i].Cells[2].Text;
+                vmService.StopIISSite(sname, Session["uid"].ToString());
             }
         }
         searchForm(GridView1.PageIndex);
@@ -214,9 +212,8 @@ public partial class admin_siteManage : System.Web.UI.Page
             CheckBox Chk = GridView1.Rows[i].FindControl("CheckBox1") as CheckBox;
             if (Chk.Checked == true)
             {
-                string sid = GridView1.Rows[i].Cells[1].Text;
-                string sdomain = GridView1.Rows[i].Cells[2].Text;
-                vmService.StartIISSite(sdomain, Session["uid"].ToString());
+                string sname = GridView1.Rows[i].Cells[2].Text;
+                vmService.StartIISSite(sname, Session["uid"].ToString());
             }
         }
         searchForm(GridView1.PageIndex);

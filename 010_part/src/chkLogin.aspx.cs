@@ -69,10 +69,7 @@ public partial class admin_chkLogin : System.Web.UI.Page
 	/// <returns></returns>
     public bool chkAdmin(string userName, string passWord,ref string uid)
     {
-        bool result = false;
         //登录操作
-      result= vmService.Login(userName, passWord, ref uid);
-
-        return result;
+        return vmService.Login(userName, passWord, ref uid);
     }
 }

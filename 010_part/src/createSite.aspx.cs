@@ -184,20 +184,20 @@ public partial class admin_createSite : System.Web.UI.Page
     {
         if (c_domain.Text.Trim() != "")
         {
-            String str_ym = c_domain.Text.Trim();
-            Boolean bl = false;
+            String domain = c_domain.Text.Trim();
+            Boolean exists = false;
             foreach (ListItem item in DropDownList1.Items)
             {
-                if (item.Text == str_ym)
+                if (item.Text == domain)
                 {
-                    bl = true;
+                    exists = true;
                 }
             }
-            if (!bl)
+            if (!exists)
             {
                 ListItem m = new ListItem();
-                m.Text = str_ym;
-                m.Value = str_ym;
+                m.Text = domain;
+                m.Value = domain;
                 DropDownList1.Items.Add(m);
             }
             DropDownList1.SelectedIndex = DropDownList1.Items.Count - 1;
@@ -223,10 +223,10 @@ public partial class admin_createSite : System.Web.UI.Page
     {
         if (c_domain.Text.Trim() != "")
         {
-            String str_ym = c_domain.Text.Trim();
+            String domain = c_domain.Text.Trim();
             foreach (ListItem item in DropDownList1.Items)
             {
-                if (item.Text == str_ym)
+                if (item.Text == domain)
                 {
                     DropDownList1.Items.Remove(item);
                     c_domain.Text = "";
