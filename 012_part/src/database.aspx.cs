@@ -87,8 +87,8 @@ public partial class client_database : System.Web.UI.Page
     {
         string dbpasswordtemp = c_password1.Value;
         if(dbpasswordtemp!=""){
-            string vmstate="";
-            if (vmService.ChangeDBInfo(dbid, dbname, dbpasswordtemp, stopdate, dbsize, DBFilePath, remark,dbstate, "0", ref vmstate))
+            string message="";
+            if (vmService.ChangeDBInfo(dbid, dbname, dbpasswordtemp, stopdate, dbsize, DBFilePath, remark,dbstate, "0", ref message))
             {
                 Response.Redirect("database.aspx");
             }
@@ -100,8 +100,8 @@ public partial class client_database : System.Web.UI.Page
     }
     protected void Button2_ServerClick(object sender, EventArgs e)
     {
-        string vmstate = "";
-        if (vmService.ChangeDBInfo(dbid, dbname, dbpassword, stopdate, dbsize, DBFilePath, remark, "1", "0", ref vmstate))
+        string message = "";
+        if (vmService.ChangeDBInfo(dbid, dbname, dbpassword, stopdate, dbsize, DBFilePath, remark, "1", "0", ref message))
         {
             Response.Redirect("database.aspx");
         }
@@ -112,8 +112,8 @@ public partial class client_database : System.Web.UI.Page
     }
     protected void Button1_ServerClick(object sender, EventArgs e)
     {
-        string vmstate = "";
-        if (vmService.ChangeDBInfo(dbid, dbname, dbpassword, stopdate, dbsize, DBFilePath, remark, "0", "0", ref vmstate))
+        string message = "";
+        if (vmService.ChangeDBInfo(dbid, dbname, dbpassword, stopdate, dbsize, DBFilePath, remark, "0", "0", ref message))
         {
             Response.Redirect("database.aspx");
         }
@@ -125,11 +125,11 @@ public partial class client_database : System.Web.UI.Page
 
     protected void Button4_ServerClick(object sender, EventArgs e)
     {
-        string vmstate = "";
+        string message = "";
         string dbpasswordtemp = c_password2.Value;
         if (dbpasswordtemp != "")
         {
-            if (vmService.ChangeDBInfo(dbid, dbname, dbpasswordtemp, stopdate, dbsize, DBFilePath, remark, dbstate, "0", ref vmstate))
+            if (vmService.ChangeDBInfo(dbid, dbname, dbpasswordtemp, stopdate, dbsize, DBFilePath, remark, dbstate, "0", ref message))
             {
                 Response.Redirect("database.aspx");
             }

@@ -41,7 +41,7 @@ public partial class client_vcBase : System.Web.UI.Page
         {
             if (Request.QueryString["delDomain"] != null)
             {
-                delDomain(Request.QueryString["delDomain"].ToString());
+                delDomain(Request.QueryString["delDomain"]);
             }
             bindForm();
         }
@@ -100,9 +100,9 @@ public partial class client_vcBase : System.Web.UI.Page
 
     public void delDomain(string domain)
     {
-        string vmState = "";
+        string message = "";
         sdomain = string.Join(";", Array.ConvertAll(sdomain.Split(';'), d => d == vmService.GetIP() + ",80," + domain ? "" : d));
-        if (vmService.ChangeIISSiteInfo(sid, sname, spassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark,"0", ref vmState))
+        if (vmService.ChangeIISSiteInfo(sid, sname, spassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark,"0", ref message))
         {
             Response.Write("<script language='javascript'>location.href='vcBase.aspx';</script>");
             return;
@@ -115,18 +115,18 @@ public partial class client_vcBase : System.Web.UI.Page
         if (domains != "")
         {
             string tdHTML = "";
-            string[] str1 = domains.Split(';');
+            string[] entries = domains.Split(';');
             int n = 0;
-            foreach (string str2 in str1)
+            foreach (string entry in entries)
             {
-                if (str2 != "")
+                if (entry != "")
                 {
-                    string[] str = str2.Split(',');
-                    if (str[2] != "")
+                    string[] fields = entry.Split(',');
+                    if (fields[2] != "")
                     {
                         n++;
-                        string domainLink = HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(HttpUtility.UrlEncode(str[2])));
-                        tdHTML += "<tr><td height='25' align='center' valign='middle' class=\"bgContent\" >域名" + n.ToString() + "：</td><td width=\"50%\" height=\"25\" align=\"left\" valign=\"middle\" class=\"bgContent\" >" + HttpUtility.HtmlEncode(str[2]) + "</td><td width=\"26%\" align=\"left\" valign=\"middle\" class=\"bgContent\" ><input type=\"button\" name=\"Submit7\" value=\"删除\" onclick=\"javascript: location.href='vcBase.aspx?delDomain=" + domainLink + "';\"    /></td></tr>";
+                        string domainLink = HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(HttpUtility.UrlEncode(fields[2])));
+                        tdHTML += "<tr><td height='25' align='center' valign='middle' class=\"bgContent\" >域名" + n.ToString() + "：</td><td width=\"50%\" height=\"25\" align=\"left\" valign=\"middle\" class=\"bgContent\" >" + HttpUtility.HtmlEncode(fields[2]) + "</td><td width=\"26%\" align=\"left\" valign=\"middle\" class=\"bgContent\" ><input type=\"button\" name=\"Submit7\" value=\"删除\" onclick=\"javascript: location.href='vcBase.aspx?delDomain=" + domainLink + "';\"    /></td></tr>";
                     }
                 }
                 
@@ -144,8 +144,8 @@ public partial class client_vcBase : System.Web.UI.Page
         string sPassword = c_password.Value;
         if (sPassword != "")
         {
-            string vmState = "";
-            if (vmService.ChangeIISSiteInfo(sid, sname, sPassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark, "0", ref vmState))
+            string message = "";
+            if (vmService.ChangeIISSiteInfo(sid, sname, sPassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark, "0", ref message))
             {
                 Response.Write("<script language='javascript'>location.href='vcBase.aspx';</script>");
                 return;
@@ -169,8 +169,8 @@ public partial class client_vcBase : System.Web.UI.Page
             domainStr.Append(add_domain);
             sdomain = domainStr.ToString();
 
-            string vmState = "";
-            if (vmService.ChangeIISSiteInfo(sid, sname, spassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark, "0", ref vmState))
+            string message = "";
+            if (vmService.ChangeIISSiteInfo(sid, sname, spassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark, "0", ref message))
             {
                 Response.Write("<script language='javascript'>location.href='vcBase.aspx';</script>");
                 return;
@@ -185,8 +185,8 @@ public partial class client_vcBase : System.Web.UI.Page
         if (c_sindex_s != "")
         {
             sindex = c_sindex_s;
-            string vmState = "";
-            if (vmService.ChangeIISSiteInfo(sid, sname, spassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark, "0", ref vmState))
+            string message = "";
+            if (vmService.ChangeIISSiteInfo(sid, sname, spassword, ssize, sconnects, sdomain, stopdate, script, BAnonymous, SState, sindex, Remark, "0", ref message))
             {
                 Response.Write("<script language='javascript'>location.href='vcBase.aspx';</script>");
                 return;
