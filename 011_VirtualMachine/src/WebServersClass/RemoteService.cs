@@ -145,7 +145,7 @@ namespace VirtualMachine.WebServersClass
         {
             return service.CreateAppPool(new string[] { name });
         }
-        public static bool DeleteAppPopl(string name)
+        public static bool DeleteAppPool(string name)
         {
             return service.DeleteAppPool(new string[] { name });
 
@@ -195,11 +195,11 @@ namespace VirtualMachine.WebServersClass
         {
             return service.StopServU();
         }
-        public static bool CreateServUser(string name, string password, string dir, string size)
+        public static bool CreateServUUser(string name, string password, string dir, string size)
         {
             return service.CreateServUUser(name, password, dir, size);
         }
-        public static bool DeleteServUUer(string name)
+        public static bool DeleteServUUser(string name)
         {
             return service.DeleteServUUser(name);
         }
@@ -216,15 +216,11 @@ namespace VirtualMachine.WebServersClass
         /// </summary>
         public static bool BackUp(string name, DataSet dataset, bool bIISbackup)
         {
-            bool flag = false;
-            flag = service.IISBackup(name, dataset, bIISbackup);
-            return flag;
+            return service.IISBackup(name, dataset, bIISbackup);
         }
         public static bool DeleteBackup(string bname)
         {
-            bool flag = true;
-            flag = service.DeleteBackup(bname);
-            return flag;
+            return service.DeleteBackup(bname);
         }
         public static bool DBBackup(string fileName, DataSet dataSet)
         {

@@ -25,13 +25,13 @@ namespace VirtualMachine.WebServersClass
     public class VirtualMachineService:System.Web.Services.WebService
     {
         //数据库操作类的对象
-        DBControlClass.DBFouctonClass dbFoc = null;
+        DBControlClass.DBFunctionClass dbFoc = null;
         XMLControlClass.XMLControl xmlDoc = null;
 
         public VirtualMachineService()
         {
             //数据库实例化对象
-            dbFoc = new DBControlClass.DBFouctonClass("Provider=Microsoft.Jet.OleDb.4.0;Data Source=" + Server.MapPath("dbfile//VirtualMeachine.mdb"));
+            dbFoc = new DBControlClass.DBFunctionClass("Provider=Microsoft.Jet.OleDb.4.0;Data Source=" + Server.MapPath("dbfile//VirtualMeachine.mdb"));
             xmlDoc = new XMLControlClass.XMLControl(Server.MapPath("Config//SystemConfig.xml"));
         }
 
@@ -168,7 +168,7 @@ namespace VirtualMachine.WebServersClass
             string[] arrayDomain = domain.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (string dm in arrayDomain)
             {
-                success = dbFoc.CheckDoMain(dm);
+                success = dbFoc.CheckDomain(dm);
                 if (success)
                 {
                     Return_Error_Message = "创建" + name + "站点失败.  错误信息: " + "绑定域名" + dm + "以被占用";
@@ -218,13 +218,12 @@ namespace VirtualMachine.WebServersClass
             List<string> sc = xmlDoc.GetScripts();
 
             string returnerror = "";
-            string stringconnect = size;
             string dbconnect = connects;
             if (connects == "0")
                 dbconnect = "10000000";
 
 
-            success = RemoteService.CreateIISSite(name, password, stringconnect, dbconnect, domain, createDate, stopDate, script, banonymous, state, WebFilePath, remark, Sindexes, ref returnerror, xmlDoc.GetGroupName(), AppPoolRow["PName"].ToString(), sc);
+            success = RemoteService.CreateIISSite(name, password, size, dbconnect, domain, createDate, stopDate, script, banonymous, state, WebFilePath, remark, Sindexes, ref returnerror, xmlDoc.GetGroupName(), AppPoolRow["PName"].ToString(), sc);
             string siteID = "0";
 
             //创建站点
@@ -264,7 +263,7 @@ namespace VirtualMachine.WebServersClass
             string meg = "用户成功创建" + name + "站点";
             if (!success)
             {
-                meg = "用户创建" + name + "站点失败.  错误信息: " + dbFoc.Error_CreateIISState;
+                meg = "用户创建" + name + "站点失败.  错误信息: " + dbFoc.Error_CreateIISSite;
                 Return_Error_Message = meg;
             }
             dbFoc.CreateLog("站点日志", MID, DateTime.Now.ToLocalTime().ToString(), meg);
@@ -318,13 +317,12 @@ namespace VirtualMachine.WebServersClass
             List<string> sc = xmlDoc.GetScripts();
 
             string returnerror = "";
-            string stringconnect = size;
             string dbconnect = connects;
             if (connects == "0")
                 dbconnect = "10000000";
 
             string siteID = "0";
-            success = RemoteService.CreateIISSite(name, password, stringconnect, dbconnect, domain, createDate, stopDate, script, banonymous, state, WebFilePath, remark, Sindexes, ref returnerror, xmlDoc.GetGroupName(), AppPoolRow["PName"].ToString(), sc, ref siteID);
+            success = RemoteService.CreateIISSite(name, password, size, dbconnect, domain, createDate, stopDate, script, banonymous, state, WebFilePath, remark, Sindexes, ref returnerror, xmlDoc.GetGroupName(), AppPoolRow["PName"].ToString(), sc, ref siteID);
 
 
             //创建站点
@@ -361,7 +359,7 @@ namespace VirtualMachine.WebServersClass
             string meg = "用户成功创建" + name + "站点";
             if (!success)
             {
-                meg = "用户创建" + name + "站点失败.  错误信息: " + dbFoc.Error_CreateIISState;
+                meg = "用户创建" + name + "站点失败.  错误信息: " + dbFoc.Error_CreateIISSite;
                 Return_Error_Message = meg;
             }
             dbFoc.CreateLog("站点日志", MID, DateTime.Now.ToLocalTime().ToString(), meg);
@@ -470,7 +468,7 @@ namespace VirtualMachine.WebServersClass
                 if (count <= 1)
                 {
                     dbFoc.DeleteAppPool(appPoolRow["AppPoolID"].ToString());
-                    success = RemoteService.DeleteAppPopl(appPoolRow["PName"].ToString());
+                    success = RemoteService.DeleteAppPool(appPoolRow["PName"].ToString());
                     if (!success)
                     {
                         dbFoc.CreateLog("站点日志", uid, DateTime.Now.ToLocalTime().ToString(), "删除" + name + "站点的应用池" + appPoolRow["PName"].ToString() + "时出错");
@@ -718,8 +716,7 @@ namespace VirtualMachine.WebServersClass
             try
             {
                 conn.Open();
-                object temp = cmd.ExecuteScalar();
-                int tempint = (int)temp;
+                int tempint = (int)cmd.ExecuteScalar();
                 if (tempint >= 1)
                 {
                     success = true;
@@ -738,7 +735,7 @@ namespace VirtualMachine.WebServersClass
         }
 
         //添加msdb用户到数据库
-        private bool AddMsDbUSer(string dbName, string MID)
+        private bool AddMsDbUser(string dbName, string MID)
         {
             bool success = false;
 
@@ -937,7 +934,7 @@ namespace VirtualMachine.WebServersClass
             //如果用户不存在重新附加上去
             if (!success)
             {
-                success = AddMsDbUSer(dbName, MID);
+                success = AddMsDbUser(dbName, MID);
             }
             return success;
         }
@@ -946,8 +943,7 @@ namespace VirtualMachine.WebServersClass
         private bool MsDbUserExist(string name, string MID)
         {
             bool success = false;
-            string dbusername = xmlDoc.GetSaPassword();
-            SqlConnectionStringBuilder connstr = new SqlConnectionStringBuilder(string.Format("server=.;" + "uid=Sa;pwd={0};", dbusername));
+            SqlConnectionStringBuilder connstr = new SqlConnectionStringBuilder(string.Format("server=.;" + "uid=Sa;pwd={0};", xmlDoc.GetSaPassword()));
             connstr.InitialCatalog = name;
             SqlConnection conn = new SqlConnection(connstr.ConnectionString);
 
@@ -958,8 +954,7 @@ namespace VirtualMachine.WebServersClass
             try
             {
                 conn.Open();
-                object temp = cmd.ExecuteScalar();
-                int tempint = (int)temp;
+                int tempint = (int)cmd.ExecuteScalar();
                 if (tempint >= 1)
                     success = true;
                 else
@@ -1026,8 +1021,7 @@ namespace VirtualMachine.WebServersClass
             //①首先判定，是否存在该用户
             //如果没有这个用户则返回
             //否则进行数据库操作
-            string dbusername = xmlDoc.GetSaPassword();
-            SqlConnectionStringBuilder connstr = new SqlConnectionStringBuilder(string.Format("server=.;" + "uid=Sa;pwd={0};", dbusername));
+            SqlConnectionStringBuilder connstr = new SqlConnectionStringBuilder(string.Format("server=.;" + "uid=Sa;pwd={0};", xmlDoc.GetSaPassword()));
             connstr.InitialCatalog = name;
             SqlConnection conn = new SqlConnection(connstr.ConnectionString);
 
@@ -1063,18 +1057,18 @@ namespace VirtualMachine.WebServersClass
             string strserver = "127.0.0.1";
             //删除权限
             string connstr = @"server=" + strserver + ";user id=" + "root" + "; password=" + xmlDoc.GetRootPassword() + "; database=mysql; pooling=false";
-            string select = "revoke select,insert,update,delete on " + QuoteMyIdentifier(name) + ".* from " + QuoteMyString(name);
+            string revoke = "revoke select,insert,update,delete on " + QuoteMyIdentifier(name) + ".* from " + QuoteMyString(name);
             string flush = "FLUSH PRIVILEGES";
             using (MySqlConnection conn = new MySqlConnection(connstr))
             {
                 try
                 {
-                    MySqlCommand CreateCommand = new MySqlCommand(select, conn);
+                    MySqlCommand RevokeCommand = new MySqlCommand(revoke, conn);
 
                     MySqlCommand FlushCommand = new MySqlCommand(flush, conn);
 
                     conn.Open();
-                    CreateCommand.ExecuteNonQuery();
+                    RevokeCommand.ExecuteNonQuery();
 
 
                     FlushCommand.ExecuteNonQuery();
@@ -1169,7 +1163,7 @@ namespace VirtualMachine.WebServersClass
         }
 
         //修改mydb用户密码
-        private bool ChangeMYDBUserPassword(string name, string passwod)
+        private bool ChangeMYDBUserPassword(string name, string password)
         {
             bool success = false;
 
@@ -1184,7 +1178,7 @@ namespace VirtualMachine.WebServersClass
                 try
                 {
                     MySqlCommand CreateCommand = new MySqlCommand(updatePassword, conn);
-                    CreateCommand.Parameters.AddWithValue("@password", passwod ?? "");
+                    CreateCommand.Parameters.AddWithValue("@password", password ?? "");
                     CreateCommand.Parameters.AddWithValue("@user", name ?? "");
 
                     MySqlCommand FlushCommand = new MySqlCommand(flush, conn);
@@ -1249,7 +1243,7 @@ namespace VirtualMachine.WebServersClass
                     return success;
                 }
 
-                success = RemoteService.CreateServUser("sq_" + name, password, filepath, size);
+                success = RemoteService.CreateServUUser("sq_" + name, password, filepath, size);
                 if (!success)
                 {
                     RemoteService.DeleteDir(filepath);
@@ -1282,7 +1276,7 @@ namespace VirtualMachine.WebServersClass
                 if (!success)
                 {
                     RemoteService.DeleteDir(filepath);
-                    RemoteService.DeleteServUUer("sq_" + name);
+                    RemoteService.DeleteServUUser("sq_" + name);
                     Return_Error_Message = "创建MSDB登入用户失败.";
                     dbFoc.CreateLog("数据库日志", MID, DateTime.Now.ToLocalTime().ToString(), Return_Error_Message);
                     return success;
@@ -1468,7 +1462,7 @@ namespace VirtualMachine.WebServersClass
                         dbFoc.CreateLog("数据库日志", uid, DateTime.Now.ToLocalTime().ToString(), Return_Error_Message);
                     }
                 }
-                //ServU服务器中的密码无论如何也需要修改
+                //修改失败时，ServU服务器中的密码改回原密码
                 if (!success)
                 {
                     success = RemoteService.ChangeServUUserPassword("sq_" + name, drow["DBPassword"].ToString());
@@ -1524,7 +1518,7 @@ namespace VirtualMachine.WebServersClass
 
             if (type.ToUpper() == "MSSQL")
             {
-                RemoteService.DeleteServUUer("sq_" + name);
+                RemoteService.DeleteServUUser("sq_" + name);
                 this.StopMSDBUser(name, MID);
                 this.DeleteMSDBUser(name, MID);
             }
@@ -1538,7 +1532,7 @@ namespace VirtualMachine.WebServersClass
             success = dbFoc.DeleteDBUser(DBID);
             if (!success)
             {
-                dbFoc.CreateLog("数据库日志", MID, DateTime.Now.ToLocalTime().ToString(), "删除数据库时发生错误。 错误信息： " + dbFoc.Eror_DeleteDBUSer);
+                dbFoc.CreateLog("数据库日志", MID, DateTime.Now.ToLocalTime().ToString(), "删除数据库时发生错误。 错误信息： " + dbFoc.Error_DeleteDBUser);
             }
             else
             {
@@ -1554,7 +1548,7 @@ namespace VirtualMachine.WebServersClass
             bool success = false;
             if (type.ToUpper() == "MSSQL")
             {
-                RemoteService.DeleteServUUer("sq_" + name);
+                RemoteService.DeleteServUUser("sq_" + name);
                 this.StopMSDBUser(name, MID);
                 this.DeleteMSDBUser(name, MID);
             }
@@ -1640,7 +1634,7 @@ namespace VirtualMachine.WebServersClass
         public bool DeleteAppPool(string AppPoolID, string AppPoolName, string uid)
         {
             bool bSuccess = false;
-            bSuccess = RemoteService.DeleteAppPopl(AppPoolName);
+            bSuccess = RemoteService.DeleteAppPool(AppPoolName);
             if (bSuccess)
                 bSuccess = dbFoc.DeleteAppPool(AppPoolID);
             dbFoc.CreateLog("站点日志", uid, DateTime.Now.ToLongDateString(), "删除应用程序池" + AppPoolName);
@@ -2056,7 +2050,7 @@ drop   procedure   [dbo].[p_killspid]
                 return false;
 
             success = xmlDoc.SetRootPassword(password);
-            string mydbPath = testpro("mysqld");
+            string mydbPath = GetProcessFile("mysqld");
             mydbPath = mydbPath.Substring(0, mydbPath.IndexOf(@"\bin"));
             xmlDoc.SetMYDBFilePath(mydbPath);
             if (success)
@@ -2074,13 +2068,13 @@ drop   procedure   [dbo].[p_killspid]
         }
 
         //测试进程的地址
-        private string testpro(string pro)
+        private string GetProcessFile(string pro)
         {
-            foreach (var pname in Process.GetProcesses())
+            foreach (var process in Process.GetProcesses())
             {
-                if (pname.ProcessName.Contains(pro))
+                if (process.ProcessName.Contains(pro))
                 {
-                    return pname.MainModule.FileName;
+                    return process.MainModule.FileName;
                 }
             }
             return "";
@@ -2090,7 +2084,7 @@ drop   procedure   [dbo].[p_killspid]
         [WebMethod(Description = "检测MSSQL是否安装", CacheDuration = 10)]
         public bool TestMsSQL()
         {
-            if (testpro("sqlservr") != "")
+            if (GetProcessFile("sqlservr") != "")
                 return true;
             return false;
         }
@@ -2098,7 +2092,7 @@ drop   procedure   [dbo].[p_killspid]
         [WebMethod(Description = "检测MYSQL是否安装", CacheDuration = 10)]
         public bool TestMySQL()
         {
-            if (testpro("mysqld") != "")
+            if (GetProcessFile("mysqld") != "")
                 return true;
             return false;
         }

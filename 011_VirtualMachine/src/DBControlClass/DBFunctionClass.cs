@@ -6,15 +6,14 @@ using VirtualMachine.CryptionClass;
 
 namespace VirtualMachine.DBControlClass
 {
-	class DBFouctonClass
+	class DBFunctionClass
 	{
-		private string connectionString;
 		private IDbConnection Connection;
 		private IDbDataAdapter DataAdapter;
 		private IDBControl dbControl;
 		ICryption cryption = new SymmetricCryption();
 
-		public DBFouctonClass(string connectionString)
+		public DBFunctionClass(string connectionString)
 		{
 			DBType dbType = new DBType("Oledb");
 			dbControl = dbType.GetIDBControl();
@@ -23,12 +22,12 @@ namespace VirtualMachine.DBControlClass
 			DataAdapter = dbControl.GetDataAdapter();
 		}
 
-		private IDataParameter GetDataParameter(string PName, String Pvalue, ParameterDirection Pdiretion, DbType Ptype)
+		private IDataParameter GetDataParameter(string PName, String Pvalue, ParameterDirection Pdirection, DbType Ptype)
 		{
 			IDataParameter parameter = dbControl.GetDataParameter();
 			parameter.ParameterName = PName;
 			parameter.Value = Pvalue;
-			parameter.Direction = Pdiretion;
+			parameter.Direction = Pdirection;
 			parameter.DbType = Ptype;
 			return parameter;
 		}
@@ -233,16 +232,16 @@ namespace VirtualMachine.DBControlClass
 			return ExecuteNonQuery(commandText, parameters, ref _Error_ChangePW);
 		}
 
-		private string _Error_GetUsrs = "";
+		private string _Error_GetUsers = "";
 		public string Error_GetUsers
 		{
-			get { return _Error_GetUsrs; }
+			get { return _Error_GetUsers; }
 		}
 		public DataSet GetUsers()
 		{
-			_Error_GetUsrs = "";
+			_Error_GetUsers = "";
 			string commandText = "select * from ManagerTable";
-			return GetData(commandText, null, ref _Error_GetUsrs);
+			return GetData(commandText, null, ref _Error_GetUsers);
 		}
 
 		private string _Error_CreateUser = "";
@@ -283,14 +282,14 @@ namespace VirtualMachine.DBControlClass
 			IDataParameter Mphone = GetDataParameter("@Phone", phone, ParameterDirection.Input, DbType.String);
 			IDataParameter Memail = GetDataParameter("@Email", Email, ParameterDirection.Input, DbType.String);
 			IDataParameter Maddress = GetDataParameter("@Address", address, ParameterDirection.Input, DbType.String);
-			IDataParameter remakr = GetDataParameter("@LastLoginIP", remark, ParameterDirection.Input, DbType.String);
+			IDataParameter Mremark = GetDataParameter("@LastLoginIP", remark, ParameterDirection.Input, DbType.String);
 			IDataParameter mid = GetDataParameter("@MID", ID, ParameterDirection.Input, DbType.Int32);
-			IDataParameter[] parameters = new IDataParameter[8] { RName, Mname, Mpassword, Mphone, Memail, Maddress, remakr, mid };
+			IDataParameter[] parameters = new IDataParameter[8] { RName, Mname, Mpassword, Mphone, Memail, Maddress, Mremark, mid };
 			string commandText = "UPDATE ManagerTable set RName=?,MName=?,MPassword=?,Phone=?,Email=?, Address=?,Remark=? where MID=?";
 			if (password == null || password == "")
 			{
 				commandText = "UPDATE ManagerTable set RName=?,MName=?,Phone=?,Email=?, Address=?,Remark=? where MID=?";
-				parameters = new IDataParameter[7] { RName, Mname, Mphone, Memail, Maddress, remakr, mid };
+				parameters = new IDataParameter[7] { RName, Mname, Mphone, Memail, Maddress, Mremark, mid };
 			}
 			return ExecuteNonQuery(commandText, parameters, ref _Error_ChangeUserInfo);
 		}
@@ -310,7 +309,7 @@ namespace VirtualMachine.DBControlClass
 		}
 
 		private string _Error_CreateIISSite = "";
-		public string Error_CreateIISState
+		public string Error_CreateIISSite
 		{
 			get { return _Error_CreateIISSite; }
 		}
@@ -691,14 +690,14 @@ namespace VirtualMachine.DBControlClass
 			IDataParameter mid = GetDataParameter("@MID", MID, ParameterDirection.Input, DbType.Int64);
 			IDataParameter mname = GetDataParameter("@MName", name, ParameterDirection.Input, DbType.String);
 			IDataParameter mpassword = GetDataParameter("@MPassword", password, ParameterDirection.Input, DbType.String);
-			IDataParameter mphone = GetDataParameter("@Phone", type, ParameterDirection.Input, DbType.String);
+			IDataParameter mtype = GetDataParameter("@Phone", type, ParameterDirection.Input, DbType.String);
 			IDataParameter msize = GetDataParameter("@Size", size, ParameterDirection.Input, DbType.Int32);
 			IDataParameter mcreatedate = GetDataParameter("@CreateDate", createdate, ParameterDirection.Input, DbType.Date);
-			IDataParameter mLastLoginTimes = GetDataParameter("@LastLoginDate", stopdate, ParameterDirection.Input, DbType.Date);
+			IDataParameter mstopdate = GetDataParameter("@LastLoginDate", stopdate, ParameterDirection.Input, DbType.Date);
 			IDataParameter mstate = GetDataParameter("@State", "0", ParameterDirection.Input, DbType.Int32);
-			IDataParameter mLastLoginIP = GetDataParameter("@LastLoginIP", filepath, ParameterDirection.Input, DbType.String);
+			IDataParameter mfilepath = GetDataParameter("@LastLoginIP", filepath, ParameterDirection.Input, DbType.String);
 			IDataParameter mremark = GetDataParameter("@Remark", remark, ParameterDirection.Input, DbType.String);
-			IDataParameter[] parameters = new IDataParameter[10] { mid, mname, mpassword, mphone, msize, mcreatedate, mLastLoginTimes, mstate, mLastLoginIP, mremark };
+			IDataParameter[] parameters = new IDataParameter[10] { mid, mname, mpassword, mtype, msize, mcreatedate, mstopdate, mstate, mfilepath, mremark };
 			return ExecuteNonQuery(commandText, parameters, ref _Error_CreateDB);
 		}
 
@@ -786,18 +785,18 @@ namespace VirtualMachine.DBControlClass
 			return ExecuteNonQuery(commandText, parameters, ref _Error_ChangeDBState);
 		}
 
-		private string _Error_DeleteDBUSer = "";
-		public string Eror_DeleteDBUSer
+		private string _Error_DeleteDBUser = "";
+		public string Error_DeleteDBUser
 		{
-			get { return _Error_DeleteDBUSer; }
+			get { return _Error_DeleteDBUser; }
 		}
 		public bool DeleteDBUser(string DBID)
 		{
-			_Error_DeleteDBUSer = "";
+			_Error_DeleteDBUser = "";
 			string commandText = "Delete from DataBaseTable where DBID=?";
 			IDataParameter dbid = GetDataParameter("@DBID", DBID, ParameterDirection.Input, DbType.Int64);
 			IDataParameter[] parameters = new IDataParameter[1] { dbid };
-			return ExecuteNonQuery(commandText, parameters, ref _Error_DeleteDBUSer);
+			return ExecuteNonQuery(commandText, parameters, ref _Error_DeleteDBUser);
 		}
 
 		private string _Error_CreateLog = "";
@@ -946,14 +945,14 @@ namespace VirtualMachine.DBControlClass
 			return result;
 		}
 
-		private string _Error_CheckDoMain = "";
-		public string Error_CheckDoMain
+		private string _Error_CheckDomain = "";
+		public string Error_CheckDomain
 		{
-			get { return _Error_CheckDoMain; }
+			get { return _Error_CheckDomain; }
 		}
-		public bool CheckDoMain(string domain)
+		public bool CheckDomain(string domain)
 		{
-			_Error_CheckDoMain = "";
+			_Error_CheckDomain = "";
 			bool result = false;
 			// A whole entry of the ;-separated list matches, not a part of a longer one.
 			string commandText = "Select COUNT(*) from IISSiteTable where SDomain = ? or SDomain like ? or SDomain like ? or SDomain like ? ";
@@ -962,7 +961,7 @@ namespace VirtualMachine.DBControlClass
 			IDataParameter last = GetDataParameter("@Last", "%;" + domain, ParameterDirection.Input, DbType.String);
 			IDataParameter inner = GetDataParameter("@Inner", "%;" + domain + ";%", ParameterDirection.Input, DbType.String);
 			IDataParameter[] parameters = new IDataParameter[4] { SDomain, first, last, inner };
-			result = ExecuteScalar(commandText, parameters, ref _Error_CheckDoMain);
+			result = ExecuteScalar(commandText, parameters, ref _Error_CheckDomain);
 			return result;
 		}
 
