@@ -135,9 +135,7 @@ namespace VirtualMachine.UserClass
             }
 
             // A lookup failure throws from here. It is not turned into a null result.
-            WinUserManager.User user = WinUserManager.GetUserInfoByWinAPI(name);
-
-            return user;
+            return WinUserManager.GetUserInfoByWinAPI(name);
         }
 
         /// <summary>
@@ -182,7 +180,7 @@ namespace VirtualMachine.UserClass
         /// <param name="oldpassword"></param>
         /// <returns>flag 判断该函数是否执行成功  msg 返回错误信息  </returns>
         ///修改出错的时候  ，调用error_ChangeUserPassword判断具体是那个位置出错了
-        public bool ChangeUserPasswrord(string name, string newpassword, string oldpassword)
+        public bool ChangeUserPassword(string name, string newpassword, string oldpassword)
         {
             bool flag = false;
 
@@ -192,7 +190,7 @@ namespace VirtualMachine.UserClass
             // message is recorded.
             try
             {
-                WinUserManager.ChangePasswrodByWinAPI(name, oldpassword, newpassword);
+                WinUserManager.ChangePasswordByWinAPI(name, oldpassword, newpassword);
                 flag = true;
             }
             catch (Exception ex)
@@ -211,8 +209,7 @@ namespace VirtualMachine.UserClass
         /// <returns>返回bool</returns>
         public bool IsExistUser(string name)
         {
-            bool flag = WinUserManager.IsExistsByWinAPI(name);
-            return flag;
+            return WinUserManager.IsExistsByWinAPI(name);
         }
 
 

@@ -10,8 +10,8 @@ namespace VirtualMachine.UserClass
 {
     /// <summary>
     /// Static helpers that manage local accounts on this machine in three ways: by running net.exe,
-    /// through the WinNT directory provider, or through netapi32 calls. The net.exe methods never
-    /// read the exit code, so a failed command is not reported to the caller.
+    /// through the WinNT directory provider, or through netapi32 calls. The net.exe methods other
+    /// than CreateWinUserByDos never read the exit code, so a failed command is not reported.
     /// </summary>
     public sealed class WinUserManager
     {
@@ -249,7 +249,7 @@ namespace VirtualMachine.UserClass
         /// </summary>
         /// <param name="groupName"></param>
         /// <param name="userName"></param>
-        public static void RemoveUserToGroupByDos(string groupName, string userName)
+        public static void RemoveUserFromGroupByDos(string groupName, string userName)
         {
             Process m_Process = new Process();
             m_Process.StartInfo.FileName = "net.exe";
@@ -271,9 +271,8 @@ namespace VirtualMachine.UserClass
             DirectoryEntry NewUser = AD.Children.Add(user.UserName, "user");
             NewUser.Invoke("SetPassword", new object[] { user.Password }); //先设置密码
             NewUser.Invoke("Put", new object[] { "Description", user.Comment }); //设置描述
-            // 0x10040 is ADS_UF_DONT_EXPIRE_PASSWD | ADS_UF_PASSWD_CANT_CHANGE, which is the same
-            // default the User class uses.
-            NewUser.Invoke("Put", new object[] { "UserFlags", 0x10040 });  //Magic numbers are used instead of enumeration var names to avoid using unnecessary references
+            // The same default the User class uses.
+            NewUser.Invoke("Put", new object[] { "UserFlags", (int)(UserFlags.ADS_UF_DONT_EXPIRE_PASSWD | UserFlags.ADS_UF_PASSWD_CANT_CHANGE) });
 
             // Nothing is written to the directory until this commit, including the password and
             // description set above.
@@ -292,7 +291,7 @@ namespace VirtualMachine.UserClass
             DirectoryEntry NewUser = AD.Children.Find(userName, "user");
             DirectoryEntry grp = AD.Children.Find(groupName, "group");
             // The group's Add method takes the member's ADsPath, not its bare name.
-            grp.Invoke("Add", new object[] { NewUser.Path.ToString() });
+            grp.Invoke("Add", new object[] { NewUser.Path });
         }
 
 
@@ -365,7 +364,7 @@ namespace VirtualMachine.UserClass
             int entriesread;
             int totalentries;
             int resume_handle;
-            bool isHas = false;
+            bool exists = false;
 
             IntPtr bufptr = new IntPtr();
             // Filter 2 asks for normal accounts only, and -1 asks for every entry in one buffer,
@@ -385,14 +384,14 @@ namespace VirtualMachine.UserClass
 
                     if (userInfo[i].Username == userName)
                     {
-                        isHas = true;
+                        exists = true;
                     }
                 }
 
                 // The buffer is freed only when at least one entry was read.
                 NetApiBufferFree(bufptr);
             }
-            return isHas;
+            return exists;
 
         }
 
@@ -404,12 +403,11 @@ namespace VirtualMachine.UserClass
         public static void IncludeUserToGroupByWinAPI(string groupName, string userName)
         {
 
-            LOCALGROUP_MEMBERS_INFO_3 admins;
-            admins.lgrmi3_domainandname = userName;
-            string group = groupName;
+            LOCALGROUP_MEMBERS_INFO_3 member;
+            member.lgrmi3_domainandname = userName;
             // Any nonzero status, including "already a member", is turned into a generic
             // exception.
-            if (NetLocalGroupAddMembers(null, group, 3, ref admins, 1) != 0)
+            if (NetLocalGroupAddMembers(null, groupName, 3, ref member, 1) != 0)
                 throw new Exception("加入组失败");
         }
 
@@ -447,9 +445,9 @@ namespace VirtualMachine.UserClass
         public static void ChangeUserInfoByWinAPI(string userName, User user)
         {
             // Level 1007 sets only the comment; the account's other fields stay as they are.
-            USER_INFO_1007 user1 = new USER_INFO_1007();
-            user1.usri1007_comment = user.Comment;
-            if (NetUserSetInfo(null, userName, 1007, ref user1, 0) != 0)
+            USER_INFO_1007 userInfo = new USER_INFO_1007();
+            userInfo.usri1007_comment = user.Comment;
+            if (NetUserSetInfo(null, userName, 1007, ref userInfo, 0) != 0)
                 throw new Exception("信息修改失败");            
         }
 
@@ -459,7 +457,7 @@ namespace VirtualMachine.UserClass
         /// <param name="userName"></param>
         /// <param name="oldPWD"></param>
         /// <param name="newPWD"></param>
-        public static void ChangePasswrodByWinAPI(string userName, string oldPWD, string newPWD)
+        public static void ChangePasswordByWinAPI(string userName, string oldPWD, string newPWD)
         {
             if (NetUserChangePassword(null, userName, oldPWD, newPWD) != 0)
                 throw new Exception("密码修改失败");
@@ -515,7 +513,7 @@ namespace VirtualMachine.UserClass
 
             // -1 asks for every entry in one buffer. The returned status is not checked. Only the
             // entries that were read are used.
-            int ntStatus = NetUserGetLocalGroups(null, userName, 0,0,out bufptr, -1, out entriesread, out totalentries);
+            NetUserGetLocalGroups(null, userName, 0,0,out bufptr, -1, out entriesread, out totalentries);
             
             if (entriesread > 0)
             {

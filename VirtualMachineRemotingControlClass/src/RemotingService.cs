@@ -392,7 +392,7 @@ namespace VirtualMachine.RemotingControlClass
             //首先修改密码
             if (password != "")
             {
-                bState = usercontrol.ChangeUserPasswrord(name, password, oldpassword);//修改系统用户密码，用户本身（组、目录权限）不变
+                bState = usercontrol.ChangeUserPassword(name, password, oldpassword);//修改系统用户密码，用户本身（组、目录权限）不变
                 if (!bState)
                 {
                     ErrorMessage = usercontrol.error_ChangeUserPassword;
