@@ -1,5 +1,5 @@
 /* Stand-in for SQL Server (sqlservr): a small TDS 7.4 server for the System.Data.SqlClient calls of
- * VirtualMachineService.cs (011). Build: gcc -O2 -Wall -o sqlservr sqlservr.c  (the file must be named
+ * VirtualMachineService.cs (VM.WebService). Build: gcc -O2 -Wall -o sqlservr sqlservr.c  (the file must be named
  * sqlservr: TestMsSQL looks for a process of that name). Runs in the foreground until killed.
  * Listens on 127.0.0.1:$SQLSERVR_PORT (default 1433); prelogin answers encryption NOT_SUP, so no TLS.
  * Logins are SQL logins (name + password); $SQLSERVR_SA_PASSWORD, if set, becomes sa's password at start.
