@@ -451,8 +451,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool ChangeAllSitesIP(string IP, ref string Error_Message)
         {
-            bool bState = false;
-            bState = iisSiteControl.ChangeAllSitesIP(IP);
+            bool bState = iisSiteControl.ChangeAllSitesIP(IP);
             if (!bState)
             {
                 Error_Message = iisSiteControl.Error_ChangeAllIP;
@@ -470,8 +469,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool DeleteIISSite(string siteName, string dirPath, bool bDelDir)
         {
-            bool bState = false;
-            bState = iisSiteControl.DeleteSite(siteName);//删除站点
+            bool bState = iisSiteControl.DeleteSite(siteName);//删除站点
             bState = servUControl.DeleteUser(siteName) && bState;//删除serv用户
             bState = usercontrol.DeleteUser(siteName) && bState;//删除系统匿名用户
             if (Directory.Exists(dirPath) && bDelDir)//删除web数据文件夹
@@ -488,16 +486,12 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool StartIISSite(string siteName)
         {
-            bool bState = false;
-            bState = iisSiteControl.StartSite(siteName);
-            return bState;
+            return iisSiteControl.StartSite(siteName);
         }
 
         public bool StartIISSite(long siteId)
         {
-            bool bState = false;
-            bState = IISManager.StartWebSite(siteId);
-            return bState;
+            return IISManager.StartWebSite(siteId);
         }
 
         /// <summary>
@@ -507,17 +501,13 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool StopIISSite(string siteName)
         {
-            bool bState = false;
-            bState = iisSiteControl.StopSite(siteName);
-            return bState;
+            return iisSiteControl.StopSite(siteName);
         }
 
 
         public bool StopIISSite(long siteId)
         {
-            bool bState = false;
-            bState = IISManager.StopWebSite(siteId);
-            return bState;
+            return IISManager.StopWebSite(siteId);
         }
         #endregion
 
@@ -609,9 +599,7 @@ namespace VirtualMachine.RemotingControlClass
 
         public bool IISRestore(string fileName, uint version)
         {
-            bool bState = false;
-            bState = iisControl.IISRestore(fileName, version);
-            return bState;
+            return iisControl.IISRestore(fileName, version);
         }
 
         #region 获取站点ID
@@ -683,9 +671,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool ChangeServUUserPassword(string name, string newPW)
         {
-            bool bState = false;
-            bState = servUControl.ChangePassWord(name, newPW);
-            return bState;
+            return servUControl.ChangePassWord(name, newPW);
         }
 
         /// <summary>
@@ -696,9 +682,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool ChangeServUUserSize(string name, string size)
         {
-            bool bState = false;
-            bState = servUControl.ChangeSpaceSize(name, size);
-            return bState;
+            return servUControl.ChangeSpaceSize(name, size);
         }
 
         /// <summary>
@@ -708,9 +692,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool StartServUUser(string name)
         {
-            bool bState = false;
-            bState = servUControl.StartUser(name);
-            return bState;
+            return servUControl.StartUser(name);
         }
 
         /// <summary>
@@ -720,9 +702,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool StopServUUser(string name)
         {
-            bool bState = false;
-            bState = servUControl.StopUser(name);
-            return bState;
+            return servUControl.StopUser(name);
         }
 
         /// <summary>
@@ -731,9 +711,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool StartServU()
         {
-            bool bState = false;
-            bState = servUControl.StartServU();
-            return bState;
+            return servUControl.StartServU();
         }
 
         /// <summary>
@@ -742,9 +720,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool StopServU()
         {
-            bool bState = false;
-            bState = servUControl.StopServU();
-            return bState;
+            return servUControl.StopServU();
         }
 
         /// <summary>
@@ -757,9 +733,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool CreateServUUser(string name, string password, string dir, string size)
         {
-            bool bState = false;
-            bState = servUControl.CreateUser(name, password, dir, int.Parse(size));
-            return bState;
+            return servUControl.CreateUser(name, password, dir, int.Parse(size));
         }
 
         /// <summary>
@@ -769,9 +743,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool DeleteServUUser(string name)
         {
-            bool bState = false;
-            bState = servUControl.DeleteUser(name);
-            return bState;
+            return servUControl.DeleteUser(name);
         }
 
         /// <summary>
@@ -794,8 +766,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool CreateUser(string name, string passWord, string comment, string groupName)
         {
-            bool bState = false;
-            bState = usercontrol.CreateUser(name, passWord, comment);
+            bool bState = usercontrol.CreateUser(name, passWord, comment);
             if (bState)
                 bState = usercontrol.IncludeUserToGroup(groupName, name);
             return bState;
@@ -808,9 +779,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool DeleteUser(string name)
         {
-            bool bState = false;
-            bState = usercontrol.DeleteUser(name);
-            return bState;
+            return usercontrol.DeleteUser(name);
         }
 
         /// <summary>
@@ -821,9 +790,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool IncludeUserToGroup(string groupName, string name)
         {
-            bool bState = false;
-            bState = usercontrol.IncludeUserToGroup(groupName, name);
-            return bState;
+            return usercontrol.IncludeUserToGroup(groupName, name);
         }
 
         /// <summary>
@@ -834,9 +801,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool CreateGroup(string groupName, string groupComment)
         {
-            bool bState = false;
-            bState = groupControl.CreateGroup(groupName, groupComment);
-            return bState;
+            return groupControl.CreateGroup(groupName, groupComment);
         }
 
         /// <summary>
@@ -846,9 +811,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool DeleteGroup(string groupName)
         {
-            bool bState = false;
-            bState = groupControl.DeleteGroup(groupName);
-            return bState;
+            return groupControl.DeleteGroup(groupName);
         }
 
 
@@ -860,9 +823,7 @@ namespace VirtualMachine.RemotingControlClass
         /// <returns></returns>
         public bool ChangeGroupName(string groupName, string newName)
         {
-            bool bState = false;
-            bState = groupControl.ChangeGroupName(groupName, newName);
-            return bState;
+            return groupControl.ChangeGroupName(groupName, newName);
         }
         #endregion
 
