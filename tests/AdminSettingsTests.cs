@@ -166,19 +166,19 @@ namespace VirtualMachine.Tests
 			{
 				Browser browser = Browser.Admin();
 				browser.Get("databaseLog.aspx");
-				string html = Post(browser, "data_f", "2001-02-05", "data_t", "2001-02-03", "Button1", "查询");
+				string html = Post(browser, "date_f", "2001-02-05", "date_t", "2001-02-03", "Button1", "查询");
 				Assert.Contains(a, html);
 				Assert.Contains(b, html);
 				Assert.DoesNotContain(c, html);
-				html = Post(browser, "data_f", "2001-02-04", "data_t", "2001-02-06", "Button1", "查询");
+				html = Post(browser, "date_f", "2001-02-04", "date_t", "2001-02-06", "Button1", "查询");
 				Assert.DoesNotContain(a, html);
 				Assert.Contains(b, html);
-				html = Post(browser, "data_f", "", "data_t", "2001-02-04", "username", "admin", "Button1", "查询");
+				html = Post(browser, "date_f", "", "date_t", "2001-02-04", "username", "admin", "Button1", "查询");
 				Assert.Contains(a, html);
 				Assert.DoesNotContain(b, html);
-				Assert.Contains(a, browser.PostBack("GridView1", "Page$1", new Dictionary<string, string> { { "data_t", "2001-02-04" } }));
+				Assert.Contains(a, browser.PostBack("GridView1", "Page$1", new Dictionary<string, string> { { "date_t", "2001-02-04" } }));
 				Assert.DoesNotContain(b, browser.Html);
-				Assert.DoesNotContain(a, Post(browser, "data_t", "2001-02-04", "username", "nobody", "Button1", "查询"));
+				Assert.DoesNotContain(a, Post(browser, "date_t", "2001-02-04", "username", "nobody", "Button1", "查询"));
 			}
 			finally
 			{

@@ -257,18 +257,18 @@ namespace VirtualMachine.Tests
 				// the service caches GetLog for 60 seconds
 				for (int i = 0; i < 35 && !browser.Get("siteLog.aspx").Contains(tag); i++)
 					Thread.Sleep(2000);
-				string html = Post(browser, "data_f", "2098-02-04", "data_t", "2098-02-03", "username", "admin", "Button1", "查询");
+				string html = Post(browser, "date_f", "2098-02-04", "date_t", "2098-02-03", "username", "admin", "Button1", "查询");
 				Assert.Contains(tag + "a", html);
 				Assert.DoesNotContain(tag + "b", html);
 				Assert.DoesNotContain(tag + "c", html);
 				Assert.DoesNotContain(tag + "d", html);
-				Assert.Contains(tag + "c", Post(browser, "data_f", "2098-02-03", "data_t", "", "username", "", "Button1", "查询"));
+				Assert.Contains(tag + "c", Post(browser, "date_f", "2098-02-03", "date_t", "", "username", "", "Button1", "查询"));
 
 				browser.Get("systemLog.aspx");
-				html = Post(browser, "data_f", "2098-02-04", "data_t", "2098-02-04", "username", "admin", "Button1", "查询");
+				html = Post(browser, "date_f", "2098-02-04", "date_t", "2098-02-04", "username", "admin", "Button1", "查询");
 				Assert.Contains(tag + "d", html);
 				Assert.DoesNotContain(tag + "a", html);
-				Assert.DoesNotContain(tag + "d", Post(browser, "data_f", "", "data_t", "2098-02-03", "username", "", "Button1", "查询"));
+				Assert.DoesNotContain(tag + "d", Post(browser, "date_f", "", "date_t", "2098-02-03", "username", "", "Button1", "查询"));
 			}
 			finally
 			{

@@ -60,8 +60,8 @@ public partial class admin_databaseLog : System.Web.UI.Page
 
     public void searchLog(int pageIndex)
     {
-        string f = data_f.Text;
-        string t = data_t.Text;
+        string f = date_f.Text;
+        string t = date_t.Text;
 
         string username = this.username.Text;
 

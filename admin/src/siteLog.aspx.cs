@@ -85,8 +85,8 @@ public partial class admin_siteLog : System.Web.UI.Page
 	/// <param name="pageIndex"></param>
     public void searchLog(int pageIndex)
     {
-        String d_f = data_f.Text;
-        String d_t = data_t.Text;
+        String d_f = date_f.Text;
+        String d_t = date_t.Text;
         String manage = username.Text;
         DateTime dt_f = new DateTime();
         DateTime dt_t = new DateTime();

@@ -51,8 +51,8 @@ public partial class admin_systemLog : System.Web.UI.Page
     }
     public void searchLog(int pageIndex)
     {
-        string datestr_f = data_f.Text;
-        string datestr_t = data_t.Text;
+        string datestr_f = date_f.Text;
+        string datestr_t = date_t.Text;
         string userstr = username.Text;
         DateTime df=new DateTime();
         DateTime dt=new DateTime();

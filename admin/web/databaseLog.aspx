@@ -4,7 +4,7 @@
 <head><meta charset="utf-8"><title>数据库日志</title></head>
 <body>
 <form id="form1" runat="server">
-从 <asp:TextBox ID="data_f" runat="server" /> 到 <asp:TextBox ID="data_t" runat="server" />
+从 <asp:TextBox ID="date_f" runat="server" /> 到 <asp:TextBox ID="date_t" runat="server" />
 管理员 <asp:TextBox ID="username" runat="server" />
 <asp:Button ID="Button1" runat="server" Text="查询" OnClick="Button1_Click" />
 <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="false" AllowPaging="true" PageSize="20"
