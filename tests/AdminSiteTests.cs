@@ -12,7 +12,7 @@ using Xunit;
 namespace VirtualMachine.Tests
 {
 	/// <summary>
-	/// The admin site (part 1) over HTTP as an admin uses it: login and frames, sites, site and
+	/// The admin site over HTTP as an admin uses it: login and frames, sites, site and
 	/// system logs, admin users. Everything but the login begins behind the licence check.
 	/// </summary>
 	public class AdminSiteTests
